@@ -100,7 +100,7 @@ namespace MacMBoxExport
 			{
 				// Opening a link must not bring down the dialog, so any failure to start the URL
 				// is logged and the click is ignored.
-				Process.Start (Constants.WEBSITE);
+				Process.Start (new ProcessStartInfo (Constants.WEBSITE) { UseShellExecute = true });
 			}
 			catch(Exception er)
 			{
@@ -115,7 +115,7 @@ namespace MacMBoxExport
 			{
 				// The log tag matches the other link handlers, so the logged exception text is
 				// what tells them apart.
-				Process.Start (Constants.SUPPORTURL);
+				Process.Start (new ProcessStartInfo (Constants.SUPPORTURL) { UseShellExecute = true });
 			}
 			catch(Exception er)
 			{
@@ -128,7 +128,7 @@ namespace MacMBoxExport
 		{
 			try
 			{
-				Process.Start (Constants.BUYURL);
+				Process.Start (new ProcessStartInfo (Constants.BUYURL) { UseShellExecute = true });
 			}
 			catch(Exception er)
 			{
@@ -249,5 +249,28 @@ namespace MacMBoxExport
 		/// </summary>
 		public static string parentContactFolder = string.Empty;
 		public static int iAsyncThreadRet;
+
+		//Export types, as GetSelectedExportType numbers the popup titles
+		public const int PST = 0;
+		public const int ICS = 9;
+		public const int GMAIL = 10;
+		public const int YAHOO = 12;
+		public const int MBOX = 14;
+		public const int OFFICE365 = 15;
+		public const int IMAP = 16;
+		public const int OLM = 19;
+		/// <summary>No popup title gives this type, so the AOL branches never run.</summary>
+		public const int AOL = -1;
+
+		//Which IMAP client logged in: Aspose's or MailKit's
+		public const int IMAPLOGINTYPE = 1;
+		public const int IMAPLOGINTYPEMK = 2;
+
+		public static string SEPARATORFORWARDSLASH_STR = "/";
+		public static string SEPARATORDOT_STR = ".";
+		public static string SEPARATORSPACE_STR = " ";
+		public static string SEPARATORDOUBLESPACE_STR = "  ";
+		public static string SEPARATORCOLUMN_STR = ":";
+		public static string SEPARATORDASH_STR = "-";
 	}
 }

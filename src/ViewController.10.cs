@@ -594,10 +594,9 @@ namespace MacMBoxExport
                     }
                     else
                     {
-                        //Check whether the From Addresses count is greater than 0...
-                        for (int i = 0; i < mailMessage.From.Count; i++)
+                        // From is the one sender address.
                         {
-                            string strOPFContactEmailAddressName = mailMessage.From[i].User;
+                            string strOPFContactEmailAddressName = mailMessage.From.User;
 
                             // Fixed special characters conversion issue...
                             strOPFContactEmailAddressName = strOPFContactEmailAddressName.Replace("&", "&amp;");
@@ -607,7 +606,7 @@ namespace MacMBoxExport
                             strOPFContactEmailAddressName = strOPFContactEmailAddressName.Replace("'", "&apos;");
 
 
-                            string strOPFContactEmailAddressAddress = mailMessage.From[i].Address;
+                            string strOPFContactEmailAddressAddress = mailMessage.From.Address;
 
                             // Fixed special characters conversion issue...
                             strOPFContactEmailAddressAddress = strOPFContactEmailAddressAddress.Replace("&", "&amp;");
@@ -628,9 +627,8 @@ namespace MacMBoxExport
 
                         try
                         {
-                            // The message ID uses only the first sender, even when there are
-                            // several.
-                            strOPFContactEmailAddressAddress1 = mailMessage.From[0].Address;
+                            // The message ID uses the sender's address.
+                            strOPFContactEmailAddressAddress1 = mailMessage.From.Address;
                         }
                         catch
                         { }

@@ -1015,7 +1015,7 @@ namespace MacMBoxExport
 			try
 			{
 				// A failure to open the page is only logged, and the user sees no message.
-				System.Diagnostics.Process.Start(Constants.BUYURL); //open the url in a browser
+				System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(Constants.BUYURL) { UseShellExecute = true }); //open the url in a browser
 			}
 			catch (Exception ex)
 			{

@@ -25,7 +25,7 @@ namespace MacMBoxExport
          // A failure to open help is only logged and no alert is shown.
          try
          {
-            System.Diagnostics.Process.Start(Constants.HELPURL);
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(Constants.HELPURL) { UseShellExecute = true });
          }
          catch (Exception ex)
          {

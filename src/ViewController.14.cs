@@ -332,7 +332,7 @@ namespace MacMBoxExport {
 					}
 				} else if (StopButton.Title == "Show Report") {
 					// The report is always read from this fixed path under the Desktop.
-					Process.Start (Environment.GetFolderPath (Environment.SpecialFolder.Desktop) + "/TalsaTix/PSTConverter/SavingLog.txt");
+					Process.Start (new ProcessStartInfo (Environment.GetFolderPath (Environment.SpecialFolder.Desktop) + "/TalsaTix/PSTConverter/SavingLog.txt") { UseShellExecute = true });
 				}
 			} catch (Exception ex) {
 				string errorMsg = string.Format ("{0} exception caught", ex);
@@ -343,7 +343,7 @@ namespace MacMBoxExport {
 		[Action ("SuportBottonClick:")]
 		private void SuportBottonClick (Foundation.NSObject sender) {
 			try {
-				Process.Start (Constants.SUPPORTURL);
+				Process.Start (new ProcessStartInfo (Constants.SUPPORTURL) { UseShellExecute = true });
 			} catch (Exception ex) {
 				string errorMsg = string.Format ("{0} exception caught", ex);
 				Log.WriteErrorLog (" " + errorMsg + " in VC.SuportBottonClick func");

@@ -275,6 +275,72 @@ namespace MacMBoxExport
 
 
     /// <summary>
+    /// One row of the Tab4 results table: an input file, its exported counts and its status
+    /// ("in progress", "Complete", "aborted" or "Failed").
+    /// </summary>
+    public class Tab4Table
+    {
+        public string FileName { set; get; } = "";
+        public string Emails { set; get; } = "";
+        public string Contacts { set; get; } = "";
+        public string Calendars { set; get; } = "";
+        public string Others { set; get; } = "";
+        public string Status { set; get; } = "";
+        public Tab4Table(string fileName, string emails, string contacts, string calendars, string others, string status)
+        {
+            FileName = fileName;
+            Emails = emails;
+            Contacts = contacts;
+            Calendars = calendars;
+            Others = others;
+            Status = status;
+        }
+    }
+
+    public class Tab4TableDataSource : NSTableViewDataSource
+    {
+        public List<Tab4Table> Tab4TableList = new List<Tab4Table>();
+
+        public Tab4TableDataSource() { }
+
+        public override nint GetRowCount(NSTableView tableView)
+        {
+            return Tab4TableList.Count;
+        }
+    }
+
+    public class Tab4TableDelegate : NSTableViewDelegate
+    {
+        private Tab4TableDataSource DataSource;
+
+        public Tab4TableDelegate(Tab4TableDataSource datasource)
+        {
+            DataSource = datasource;
+        }
+
+        /// <summary>
+        /// A read-only label per cell; the column is matched by its title, as in Tab1TableDelegate.
+        /// </summary>
+        public override NSView GetViewForItem(NSTableView tableView, NSTableColumn tableColumn, nint row)
+        {
+            var view = new NSTextField();
+            view.Bordered = false;
+            view.Editable = false;
+            Tab4Table item = DataSource.Tab4TableList[(int)row];
+            switch (tableColumn.Title)
+            {
+                case "File": view.StringValue = item.FileName; break;
+                case "Emails": view.StringValue = item.Emails; break;
+                case "Contacts": view.StringValue = item.Contacts; break;
+                case "Calendars": view.StringValue = item.Calendars; break;
+                case "Others": view.StringValue = item.Others; break;
+                case "Status": view.StringValue = item.Status; break;
+            }
+            return view;
+        }
+    }
+
+    /// <summary>
     /// Class to Override DataSource for Tab2 OutlineView
     /// </summary>
     public class Tab2TableDataSource : NSOutlineViewDataSource

@@ -1154,8 +1154,8 @@ namespace MacMBoxExport
         /// <summary>
         /// Returns the text that follows the key on the first decrypted line containing it. It
         /// returns "1" when the file is missing or reading fails, and "" when no line matches.
-        /// Lines are decrypted with ENC_DEC_KEY, whereas CreateConfigFile and
-        /// AddEntryInToConfigFile encrypt with SECURITY_KEY.
+        /// Lines are decrypted with SECURITY_KEY, the key CreateConfigFile and
+        /// AddEntryInToConfigFile encrypt with.
         /// </summary>
         public string ReadEntryFromConfigFile(string strFileName, string strDataToRead)
         {
@@ -1174,7 +1174,7 @@ namespace MacMBoxExport
                 while ((strReadStr = sr.ReadLine()) != null)
                 {
                     string ReadconfigLicData;
-                    ReadconfigLicData = Security.Decrypt(strReadStr, Constants.ENC_DEC_KEY);
+                    ReadconfigLicData = Security.Decrypt(strReadStr, Constants.SECURITY_KEY);
 
                     if (ReadconfigLicData.Contains(strDataToRead))
                     {
@@ -1271,6 +1271,58 @@ namespace MacMBoxExport
             return iRet;
         }
 
+        /// <summary>
+        /// Reads the product type from the config file and applies it: the window title, the
+        /// ActLic button and, for Standard, the export types it offers. Anything but a genuine
+        /// "2" or "3" is the trial, "1".
+        /// </summary>
+        public void ReadProductType()
+        {
+            ActLic.Hidden = true;
+
+            strProductType = ReadEntryFromConfigFile(Constants.CONFIGFILE, "PType:");
+            if (strProductType != "2" && strProductType != "3")
+                strProductType = "1";
+            Constants.strProdTypeG = strProductType;
+            if (strProductType == "2")
+            {
+                ActLic.Enabled = false;
+                ActLic.Hidden = true;
+                SetWindowTitle(Constants.STANDARD_PRODUCTNAME);
+
+                // Type "2" removes these export choices from the menu and selects the
+                // first remaining item. If the handler runs again, removing the same
+                // titles again depends on RemoveItem tolerating titles that are no
+                // longer in the menu.
+                PopupExportType.RemoveItem("Gmail");
+                PopupExportType.RemoveItem("Outlook.com");
+                PopupExportType.RemoveItem("Yahoo");
+                PopupExportType.RemoveItem("PDF");
+                PopupExportType.RemoveItem("Thunderbird");
+                PopupExportType.RemoveItem("Office 365");
+                PopupExportType.RemoveItem("IMAP");
+                PopupExportType.RemoveItem("DOC");
+                PopupExportType.RemoveItem("TXT");
+                PopupExportType.RemoveItem("OLM");
+
+                PopupExportType.SelectItem(0);
+            }
+            else if (strProductType == "3")
+            {
+                ActLic.Enabled = false;
+                ActLic.Hidden = true;
+
+                SetWindowTitle(Constants.PRO_PRODUCTNAME);
+            }
+            else
+            {
+                ActLic.Enabled = true;
+                ActLic.Hidden = false;
+
+                SetWindowTitle(Constants.PRODUCTNAMEDEMO);
+            }
+        }
+
         public override void PrepareForSegue(NSStoryboardSegue segue, NSObject sender)
         {
             base.PrepareForSegue(segue, sender);
@@ -1286,46 +1338,7 @@ namespace MacMBoxExport
                     // config decides the window title and which export types are offered.
                     licenseDlg.HideActButton += (object s, EventArgs e) =>
                     {
-                        ActLic.Hidden = true;
-
-                        strProductType = ReadEntryFromConfigFile(Constants.CONFIGFILE, "PType:");
-                        if (strProductType == "2")
-                        {
-                            ActLic.Enabled = false;
-                            ActLic.Hidden = true;
-                            SetWindowTitle(Constants.STANDARD_PRODUCTNAME);
-
-                            // Type "2" removes these export choices from the menu and selects the
-                            // first remaining item. If the handler runs again, removing the same
-                            // titles again depends on RemoveItem tolerating titles that are no
-                            // longer in the menu.
-                            PopupExportType.RemoveItem("Gmail");
-                            PopupExportType.RemoveItem("Outlook.com");
-                            PopupExportType.RemoveItem("Yahoo");
-                            PopupExportType.RemoveItem("PDF");
-                            PopupExportType.RemoveItem("Thunderbird");
-                            PopupExportType.RemoveItem("Office 365");
-                            PopupExportType.RemoveItem("IMAP");
-                            PopupExportType.RemoveItem("DOC");
-                            PopupExportType.RemoveItem("TXT");
-                            PopupExportType.RemoveItem("OLM");
-
-                            PopupExportType.SelectItem(0);
-                        }
-                        else if (strProductType == "3")
-                        {
-                            ActLic.Enabled = false;
-                            ActLic.Hidden = true;
-
-                            SetWindowTitle(Constants.PRO_PRODUCTNAME);
-                        }
-                        else
-                        {
-                            ActLic.Enabled = true;
-                            ActLic.Hidden = false;
-
-                            SetWindowTitle(Constants.PRODUCTNAMEDEMO);
-                        }
+                        ReadProductType();
                     };
                     licenseDlg.Presentor = this;
                     break;

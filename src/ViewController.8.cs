@@ -8,7 +8,6 @@ using Azure.Core;
 using Microsoft.Graph;
 using Microsoft.Graph.Models;
 
-using AppStoreTest.Extensions;
 
 using Aspose.Email;
 using Aspose.Email.Clients;
@@ -21,7 +20,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 
 using MimeKit;
-using AppStoreTest.Helpers;
 
 using System.IO;
 
@@ -55,7 +53,7 @@ namespace MacMBoxExport
                 // The body defaults to an empty HTML body. Plain text and RTF both send
                 // mailMessage.Body as Text, and only HTML uses HtmlBody. Any other body type keeps
                 // the empty default.
-                if (mailMessage.BodyType == Aspose.Email.Mapi.BodyContentType.TextPlain)
+                if (mailMessage.BodyType == Aspose.Email.Mapi.BodyContentType.PlainText)
                 {
                     textBody = mailMessage.Body;
                     textType = Microsoft.Graph.Models.BodyType.Text;
@@ -65,7 +63,7 @@ namespace MacMBoxExport
                     textBody = mailMessage.HtmlBody;
                     textType = Microsoft.Graph.Models.BodyType.Html;
                 }
-                else if (mailMessage.BodyType == Aspose.Email.Mapi.BodyContentType.TextRtf)
+                else if (mailMessage.BodyType == Aspose.Email.Mapi.BodyContentType.Rtf)
                 {
                     textBody = mailMessage.Body;
                     textType = Microsoft.Graph.Models.BodyType.Text;
@@ -567,7 +565,7 @@ namespace MacMBoxExport
                     if (mailMessage.LinkedResources.Count > 0)
                         {
                         
-                        foreach (LinkedResource linkedResource in mailMessage.LinkedResources) {
+                        foreach (Aspose.Email.LinkedResource linkedResource in mailMessage.LinkedResources) {
 
                             Stream stream2 = linkedResource.ContentStream;
                             stream2.Position = 0;
@@ -688,7 +686,7 @@ namespace MacMBoxExport
                         {
                            if (avlinkedResources.LinkedResources.Count > 0)
                            {
-                               foreach (LinkedResource linkedResource in avlinkedResources.LinkedResources) {
+                               foreach (Aspose.Email.LinkedResource linkedResource in avlinkedResources.LinkedResources) {
                             {
                                 byte[] bytes = null;
 

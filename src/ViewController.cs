@@ -516,7 +516,7 @@ namespace MacMBoxExport
                     {
                         // A failure to open the log is caught on its own, so the destination
                         // folder still opens afterwards.
-                        System.Diagnostics.Process.Start(path);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(path) { UseShellExecute = true });
                     }
                     catch (System.Exception ex)
                     {
@@ -526,7 +526,7 @@ namespace MacMBoxExport
                 }
                 if (iExportType != 16 && iExportType != 10 && iExportType != 11 && iExportType != 12 && iExportType != 15)
                 {
-                    System.Diagnostics.Process.Start(strDestFilePathForDisplay);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(strDestFilePathForDisplay) { UseShellExecute = true });
                 }
             }
             catch (System.Exception ex)
@@ -590,7 +590,7 @@ namespace MacMBoxExport
 
                     try
                     {
-                        System.Diagnostics.Process.Start(path);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(path) { UseShellExecute = true });
                     }
                     catch (System.Exception ex)
                     {
@@ -600,8 +600,8 @@ namespace MacMBoxExport
                 }
                 if (iExportType != 16 && iExportType != 10 && iExportType != 11 && iExportType != 12 && iExportType != 15)
                 {
-                    System.Diagnostics.Process.Start(strDestFilePathForDisplay);
-                    System.Diagnostics.Process.Start("open", "\"" + (strDestFilePathTab3 ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"");
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(strDestFilePathForDisplay) { UseShellExecute = true });
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(strDestFilePathTab3 ?? "") { UseShellExecute = true });
                 }
             }
             catch (System.Exception ex)

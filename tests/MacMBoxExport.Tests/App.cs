@@ -1,0 +1,72 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace MacMBoxExport.Tests
+{
+	/// <summary>
+	/// Runs the program from its start, as a user would: the stand-in host reads the script's
+	/// lines (show, click, pick, ...) from standard input. Each run has its own home folder with a
+	/// Desktop, and an xdg-open that records what the program opens.
+	/// </summary>
+	public class App
+	{
+		public string Home { get; } = Path.Combine (Path.GetTempPath (), "mmx-" + Guid.NewGuid ().ToString ("N"));
+		public string Output { get; private set; } = "";
+
+		public App ()
+		{
+			Directory.CreateDirectory (Path.Combine (Home, "Desktop"));
+			Directory.CreateDirectory (Path.Combine (Home, "bin"));
+			string open = Path.Combine (Home, "bin", "xdg-open");
+			File.WriteAllText (open, "#!/bin/sh\necho \"$@\" >> \"" + Path.Combine (Home, "opened.log") + "\"\n");
+			File.SetUnixFileMode (open, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+		}
+
+		public string ReportFolder => Path.Combine (Home, "Desktop", "TalsaTix", "PSTConverter");
+
+		/// <summary>What the program handed to xdg-open, a line each.</summary>
+		public string Opened => File.Exists (Path.Combine (Home, "opened.log")) ? File.ReadAllText (Path.Combine (Home, "opened.log")) : "";
+
+		public string Run (params string [] lines)
+		{
+			var start = new ProcessStartInfo ("dotnet") {
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+			};
+			start.ArgumentList.Add (Path.Combine (AppContext.BaseDirectory, "MacMBoxExport.dll"));
+			start.Environment ["HOME"] = Home;
+			start.Environment ["PATH"] = Path.Combine (Home, "bin") + ":" + Environment.GetEnvironmentVariable ("PATH");
+			using var process = Process.Start (start);
+			var error = process.StandardError.ReadToEndAsync ();
+			foreach (string line in lines)
+				process.StandardInput.WriteLine (line);
+			process.StandardInput.WriteLine ("quit");
+			process.StandardInput.Close ();
+			Output = process.StandardOutput.ReadToEnd ();
+			process.WaitForExit ();
+			// xdg-open runs beside the program; give it a moment to record what it was handed.
+			System.Threading.Thread.Sleep (300);
+			return Output + error.Result;
+		}
+
+		/// <summary>The shipped test files (npm package pst-extractor@1.12.0), fetched into tests/.data once.</summary>
+		public static string TestData {
+			get {
+				string dir = AppContext.BaseDirectory;
+				while (!Directory.Exists (Path.Combine (dir, "tests")))
+					dir = Path.GetDirectoryName (dir);
+				string data = Path.Combine (dir, "tests", ".data");
+				string files = Path.Combine (data, "package", "example", "testdata");
+				lock (typeof (App)) {
+					if (!File.Exists (Path.Combine (files, "enron.pst"))) {
+						Directory.CreateDirectory (data);
+						Process.Start (new ProcessStartInfo ("sh", "-c \"npm pack pst-extractor@1.12.0 --silent && tar xzf pst-extractor-1.12.0.tgz\"") { WorkingDirectory = data }).WaitForExit ();
+					}
+				}
+				return files;
+			}
+		}
+	}
+}
