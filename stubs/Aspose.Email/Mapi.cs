@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Aspose.Email.Calendar;
 
 namespace Aspose.Email.Mapi
@@ -70,6 +71,48 @@ namespace Aspose.Email.Mapi
 		public string DisplayCc { get; set; } = "";
 		public string SenderEmailAddress { get; set; } = "";
 		public MapiAttachmentCollection Attachments { get; } = new MapiAttachmentCollection ();
+
+		/// <summary>The MIME message of a mail item; null for a contact or calendar item.</summary>
+		internal MimeKit.MimeMessage Mime;
+		/// <summary>The vCard or iCalendar text of a contact or calendar item.</summary>
+		internal string ItemText;
+
+		internal static MapiMessage FromItemFile (string path)
+		{
+			if (!path.EndsWith (".eml", StringComparison.OrdinalIgnoreCase))
+				return new MapiMessage { ItemText = File.ReadAllText (path) };
+			return FromMime (MimeKit.MimeMessage.Load (path));
+		}
+
+		internal static MapiMessage FromMime (MimeKit.MimeMessage mime)
+		{
+			var m = new MapiMessage {
+				Mime = mime,
+				Subject = mime.Subject ?? "",
+				Body = mime.TextBody ?? "",
+				BodyHtml = mime.HtmlBody ?? "",
+				BodyType = mime.HtmlBody != null ? BodyContentType.Html : BodyContentType.PlainText,
+				DeliveryTime = mime.Date.UtcDateTime,
+				ClientSubmitTime = mime.Date.UtcDateTime,
+				SenderEmailAddress = mime.From.Mailboxes.FirstOrDefault ()?.Address ?? "",
+				DisplayTo = string.Join ("; ", mime.To.Mailboxes.Select (a => a.Name ?? a.Address)),
+				DisplayCc = string.Join ("; ", mime.Cc.Mailboxes.Select (a => a.Name ?? a.Address)),
+			};
+			foreach (var part in mime.Attachments.OfType<MimeKit.MimePart> ()) {
+				var content = new MemoryStream ();
+				part.Content?.DecodeTo (content);
+				string name = part.FileName ?? "attachment";
+				var a = new MapiAttachment {
+					DisplayName = name, FileName = name, LongFileName = name,
+					Extension = Path.GetExtension (name), MimeTag = part.ContentType.MimeType,
+					BinaryData = content.ToArray ()
+				};
+				if (part.ContentId != null)
+					a.Properties [MapiPropertyTag.PR_ATTACH_CONTENT_ID_W] = new MapiProperty (part.ContentId);
+				m.Attachments.Add (a);
+			}
+			return m;
+		}
 
 		public static MapiMessage FromMailMessage (MailMessage message, MapiConversionOptions options) => throw new NotImplementedException ("comes with the message export");
 		public MailMessage ToMailMessage (MailConversionOptions options) => throw new NotImplementedException ("comes with the message export");

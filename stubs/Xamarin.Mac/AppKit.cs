@@ -223,19 +223,8 @@ namespace AppKit
 	{
 		public new NSOutlineViewDataSource DataSource { get; set; }
 		public new NSOutlineViewDelegate Delegate { get; set; }
-		internal readonly HashSet<NSObject> expanded = new HashSet<NSObject> ();
-
-		public override void ReloadData () { base.ReloadData (); }
-		public void ExpandItem (NSObject item, bool expandChildren)
-		{
-			if (item == null)
-				return;
-			expanded.Add (item);
-			if (!expandChildren || DataSource == null)
-				return;
-			for (nint i = 0; i < DataSource.GetChildrenCount (this, item); i++)
-				ExpandItem (DataSource.GetChild (this, i, item), true);
-		}
+		/// <summary>Text mode shows every row, so there is nothing to expand.</summary>
+		public void ExpandItem (NSObject item, bool expandChildren) { }
 	}
 
 	public class NSWindow : NSObject
