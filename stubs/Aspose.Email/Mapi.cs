@@ -114,10 +114,20 @@ namespace Aspose.Email.Mapi
 			return m;
 		}
 
-		public static MapiMessage FromMailMessage (MailMessage message, MapiConversionOptions options) => throw new NotImplementedException ("comes with the message export");
-		public MailMessage ToMailMessage (MailConversionOptions options) => throw new NotImplementedException ("comes with the message export");
+		public static MapiMessage FromMailMessage (MailMessage message, MapiConversionOptions options) => FromMime (message.ToMime ());
+
+		/// <summary>The mail; a contact or calendar item becomes a message with its name and its text as the body.</summary>
+		public MailMessage ToMailMessage (MailConversionOptions options)
+		{
+			if (Mime != null)
+				return MailMessage.FromMime (Mime);
+			var lines = ItemText.Replace ("\r\n", "\n").Split ('\n');
+			string title = lines.Where (l => l.StartsWith ("FN:") || l.StartsWith ("SUMMARY:")).Select (l => l.Substring (l.IndexOf (':') + 1)).FirstOrDefault () ?? "";
+			return new MailMessage { Subject = title, Body = ItemText, Date = DeliveryTime };
+		}
 		public IMapiMessageItem ToMapiMessageItem () => throw new NotImplementedException ("comes with the contact and calendar export");
-		public void Save (Stream stream) => throw new NotImplementedException ("comes with the message export");
+		/// <summary>Writes the item as an Outlook MSG file.</summary>
+		public void Save (Stream stream) => ToMailMessage (null).Save (stream, Aspose.Email.SaveOptions.DefaultMsg);
 	}
 
 	public class MapiCalendarTimeZone

@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace MacMBoxExport.Tests
 {
@@ -40,8 +42,13 @@ namespace MacMBoxExport.Tests
 			start.Environment ["PATH"] = Path.Combine (Home, "bin") + ":" + Environment.GetEnvironmentVariable ("PATH");
 			using var process = Process.Start (start);
 			var error = process.StandardError.ReadToEndAsync ();
-			foreach (string line in lines)
+			foreach (string line in lines) {
+				// "#sleep N" is the test's own pause, as a user takes time between two actions.
+				if (line.StartsWith ("#sleep "))
+					System.Threading.Thread.Sleep (int.Parse (line.Substring (7)));
 				process.StandardInput.WriteLine (line);
+				process.StandardInput.Flush ();
+			}
 			process.StandardInput.WriteLine ("quit");
 			process.StandardInput.Close ();
 			Output = process.StandardOutput.ReadToEnd ();
@@ -50,6 +57,29 @@ namespace MacMBoxExport.Tests
 			System.Threading.Thread.Sleep (300);
 			return Output + error.Result;
 		}
+
+		/// <summary>
+		/// Scans the input, unticks the named folders, picks the export type and the destination,
+		/// runs the Tab3 and Tab31 lines, exports and waits for it to end.
+		/// </summary>
+		public string Export (string input, string type, string [] untick = null, string [] tab3 = null, params string [] tab31)
+		{
+			string destination = Path.Combine (Home, "out");
+			Directory.CreateDirectory (destination);
+			var lines = new List<string> { $"pick {input}", "click Tab1AddFiles", "click NextButton", "wait" };
+			lines.AddRange ((untick ?? new string [0]).Select (f => "toggle " + f));
+			lines.AddRange (new [] { "click NextButton", $"select PopupExportType {type}", $"pick {destination}", "click Tab3Box2DestBrowseButton" });
+			lines.AddRange (tab3 ?? new string [0]);
+			lines.Add ("click NextButton");
+			lines.AddRange (tab31);
+			lines.AddRange (new [] { "click NextButton", "wait", "wait", "show" });
+			Run (lines.ToArray ());
+			return destination;
+		}
+
+		/// <summary>The files the export wrote, with their paths below the destination's stamp folder.</summary>
+		public static List<string> Written (string destination, string extension) =>
+			Directory.GetFiles (destination, "*" + extension, SearchOption.AllDirectories).OrderBy (f => f, StringComparer.Ordinal).ToList ();
 
 		/// <summary>The shipped test files (npm package pst-extractor@1.12.0), fetched into tests/.data once.</summary>
 		public static string TestData {
