@@ -60,9 +60,10 @@ namespace MacMBoxExport.Tests
 
 		/// <summary>
 		/// Scans the input, unticks the named folders, picks the export type and the destination,
-		/// runs the Tab3 and Tab31 lines, exports and waits for it to end.
+		/// runs the Tab3 and Tab31 lines, exports, runs the lines after (by default, waits for the
+		/// export to end) and shows the window.
 		/// </summary>
-		public string Export (string input, string type, string [] untick = null, string [] tab3 = null, params string [] tab31)
+		public string Export (string input, string type, string [] untick = null, string [] tab3 = null, string [] after = null, params string [] tab31)
 		{
 			string destination = Path.Combine (Home, "out");
 			Directory.CreateDirectory (destination);
@@ -72,7 +73,9 @@ namespace MacMBoxExport.Tests
 			lines.AddRange (tab3 ?? new string [0]);
 			lines.Add ("click NextButton");
 			lines.AddRange (tab31);
-			lines.AddRange (new [] { "click NextButton", "wait", "wait", "show" });
+			lines.Add ("click NextButton");
+			lines.AddRange (after ?? new [] { "wait", "wait" });
+			lines.Add ("show");
 			Run (lines.ToArray ());
 			return destination;
 		}

@@ -88,7 +88,7 @@ namespace MacMBoxExport.Tests
 		{
 			var app = new App ();
 			string title = new [] { "Subject_DD-MM-YYYY", "From_Subject_YYYY-MM-DD", "From_Subject_DD-MM-YYYY", "DD-MM-YYYY_From_Subject", "", "YYYY-MM-DD-HHMM", "", "MM-DD-YYYY_Subject_From", "", "Auto-number" } [convention];
-			string destination = app.Export (Enron, "EML", new [] { Mlokay, Mlokay + "/Personal", Mlokay + "/Systems", Mlokay + "/TW-Commercial Group" }, new [] { "select PopupNameCon " + title });
+			string destination = app.Export (Enron, "EML", new [] { Mlokay, Mlokay + "/Personal", Mlokay + "/Systems", Mlokay + "/TW-Commercial Group" }, tab3: new [] { "select PopupNameCon " + title });
 			var names = App.Written (destination, ".eml").Select (Path.GetFileName).ToList ();
 			Assert.Equal (2, names.Count);
 			Assert.Contains (name, names);
