@@ -125,7 +125,13 @@ namespace Aspose.Email.Mapi
 			string title = lines.Where (l => l.StartsWith ("FN:") || l.StartsWith ("SUMMARY:")).Select (l => l.Substring (l.IndexOf (':') + 1)).FirstOrDefault () ?? "";
 			return new MailMessage { Subject = title, Body = ItemText, Date = DeliveryTime };
 		}
-		public IMapiMessageItem ToMapiMessageItem () => throw new NotImplementedException ("comes with the contact and calendar export");
+		/// <summary>The contact or calendar item the message carries; null for a mail.</summary>
+		public IMapiMessageItem ToMapiMessageItem ()
+		{
+			if (ItemText == null)
+				return null;
+			return ItemText.Contains ("BEGIN:VCARD") ? MapiContact.FromVCard (ItemText) : MapiCalendar.FromICalendar (ItemText);
+		}
 		/// <summary>Writes the item as an Outlook MSG file.</summary>
 		public void Save (Stream stream) => ToMailMessage (null).Save (stream, Aspose.Email.SaveOptions.DefaultMsg);
 	}
@@ -140,7 +146,7 @@ namespace Aspose.Email.Mapi
 		public List<MapiRecipient> AppointmentRecipients { get; } = new List<MapiRecipient> ();
 	}
 
-	public class MapiCalendar : IMapiMessageItem
+	public partial class MapiCalendar : IMapiMessageItem
 	{
 		public string Subject { get; set; } = "";
 		public string Location { get; set; } = "";
@@ -159,28 +165,28 @@ namespace Aspose.Email.Mapi
 		public string [] Categories { get; set; } = new string [0];
 		public MapiElectronicAddress Organizer { get; set; } = new MapiElectronicAddress ();
 		public MapiCalendarAttendees Attendees { get; } = new MapiCalendarAttendees ();
-		public void Save (string path, AppointmentSaveFormat format) => throw new NotImplementedException ("comes with the calendar export");
+		public void Save (string path, AppointmentSaveFormat format) => File.WriteAllText (path, ToICalendar ());
 	}
 
 	public class MapiContactNamePropertySet
 	{
-		public string DisplayName { get; set; }
-		public string DisplayNamePrefix { get; set; }
-		public string GivenName { get; set; }
-		public string MiddleName { get; set; }
-		public string Surname { get; set; }
-		public string Generation { get; set; }
-		public string FileUnder { get; set; }
-		public string Initials { get; set; }
-		public string Nickname { get; set; }
+		public string DisplayName { get; set; } = "";
+		public string DisplayNamePrefix { get; set; } = "";
+		public string GivenName { get; set; } = "";
+		public string MiddleName { get; set; } = "";
+		public string Surname { get; set; } = "";
+		public string Generation { get; set; } = "";
+		public string FileUnder { get; set; } = "";
+		public string Initials { get; set; } = "";
+		public string Nickname { get; set; } = "";
 	}
 
 	public class MapiContactElectronicAddress
 	{
-		public string AddressType { get; set; }
-		public string DisplayName { get; set; }
-		public string EmailAddress { get; set; }
-		public string FaxNumber { get; set; }
+		public string AddressType { get; set; } = "";
+		public string DisplayName { get; set; } = "";
+		public string EmailAddress { get; set; } = "";
+		public string FaxNumber { get; set; } = "";
 	}
 
 	public class MapiContactElectronicAddressPropertySet
@@ -200,21 +206,21 @@ namespace Aspose.Email.Mapi
 
 	public class MapiContactPersonalInfoPropertySet
 	{
-		public string BusinessHomePage { get; set; }
+		public string BusinessHomePage { get; set; } = "";
 		public string [] Children { get; set; }
 		public MapiContactGender Gender { get; set; }
-		public string InstantMessagingAddress { get; set; }
-		public string Notes { get; set; }
-		public string SpouseName { get; set; }
+		public string InstantMessagingAddress { get; set; } = "";
+		public string Notes { get; set; } = "";
+		public string SpouseName { get; set; } = "";
 	}
 
 	public class MapiContactPhysicalAddress
 	{
-		public string Street { get; set; }
-		public string City { get; set; }
-		public string StateOrProvince { get; set; }
-		public string PostalCode { get; set; }
-		public string Country { get; set; }
+		public string Street { get; set; } = "";
+		public string City { get; set; } = "";
+		public string StateOrProvince { get; set; } = "";
+		public string PostalCode { get; set; } = "";
+		public string Country { get; set; } = "";
 	}
 
 	public class MapiContactPhysicalAddressPropertySet
@@ -226,26 +232,26 @@ namespace Aspose.Email.Mapi
 
 	public class MapiContactProfessionalPropertySet
 	{
-		public string Assistant { get; set; }
-		public string CompanyName { get; set; }
-		public string DepartmentName { get; set; }
-		public string ManagerName { get; set; }
-		public string OfficeLocation { get; set; }
-		public string Profession { get; set; }
-		public string Title { get; set; }
+		public string Assistant { get; set; } = "";
+		public string CompanyName { get; set; } = "";
+		public string DepartmentName { get; set; } = "";
+		public string ManagerName { get; set; } = "";
+		public string OfficeLocation { get; set; } = "";
+		public string Profession { get; set; } = "";
+		public string Title { get; set; } = "";
 	}
 
 	public class MapiContactTelephonePropertySet
 	{
-		public string BusinessTelephoneNumber { get; set; }
-		public string Business2TelephoneNumber { get; set; }
-		public string HomeTelephoneNumber { get; set; }
-		public string Home2TelephoneNumber { get; set; }
-		public string MobileTelephoneNumber { get; set; }
-		public string OtherTelephoneNumber { get; set; }
+		public string BusinessTelephoneNumber { get; set; } = "";
+		public string Business2TelephoneNumber { get; set; } = "";
+		public string HomeTelephoneNumber { get; set; } = "";
+		public string Home2TelephoneNumber { get; set; } = "";
+		public string MobileTelephoneNumber { get; set; } = "";
+		public string OtherTelephoneNumber { get; set; } = "";
 	}
 
-	public class MapiContact : IMapiMessageItem
+	public partial class MapiContact : IMapiMessageItem
 	{
 		public string Body { get; set; } = "";
 		public string BodyHtml { get; set; } = "";
@@ -269,6 +275,6 @@ namespace Aspose.Email.Mapi
 				Body = content;
 		}
 
-		public void Save (string path, ContactSaveFormat format) => throw new NotImplementedException ("comes with the contact export");
+		public void Save (string path, ContactSaveFormat format) => File.WriteAllText (path, ToVCard ());
 	}
 }

@@ -30,16 +30,27 @@ namespace Aspose.Email.Storage.Pst
 	{
 		readonly PersonalStorage storage;
 		internal MessageStore (PersonalStorage storage) { this.storage = storage; }
-		public void ChangeDisplayName (string name) => throw new NotImplementedException ("comes with the PST export");
+
+		/// <summary>The store's name, which the container gives its root folder.</summary>
+		public void ChangeDisplayName (string name)
+		{
+			storage.displayName = name;
+			storage.Write ();
+		}
 	}
 
 	/// <summary>A folder of the store: a directory of the unpacked tree.</summary>
 	public class FolderInfo
 	{
 		internal readonly string Directory;
-		internal FolderInfo (string directory) { Directory = directory; }
+		readonly string name;
+		internal FolderInfo (string directory, string name = null)
+		{
+			Directory = directory;
+			this.name = name;
+		}
 
-		public string DisplayName => System.IO.Path.GetFileName (Directory);
+		public string DisplayName => name ?? System.IO.Path.GetFileName (Directory);
 
 		/// <summary>IPF.Contact or IPF.Appointment when the folder holds contacts or calendar items, else IPF.Note.</summary>
 		public string ContainerClass {
@@ -83,9 +94,29 @@ namespace Aspose.Email.Storage.Pst
 			.ThenBy (f => f, StringComparer.Ordinal)
 			.ToList ();
 
-		public FolderInfo AddSubFolder (string name) => throw new NotImplementedException ("comes with the PST export");
-		public FolderInfo AddSubFolder (string name, string containerClass) => throw new NotImplementedException ("comes with the PST export");
-		public void AddMessage (MapiMessage message) => throw new NotImplementedException ("comes with the PST export");
+		public FolderInfo AddSubFolder (string name) => AddSubFolder (name, "IPF.Note");
+
+		/// <summary>The sub-folder of that name, made when it is missing; its class follows the items added to it.</summary>
+		public FolderInfo AddSubFolder (string name, string containerClass)
+		{
+			string path = System.IO.Path.Combine (Directory, name.Replace ('/', '_'));
+			System.IO.Directory.CreateDirectory (path);
+			return new FolderInfo (path);
+		}
+
+		/// <summary>Adds the item as the folder's next file: .eml for a mail, .vcf for a contact, .ics for a calendar item.</summary>
+		public void AddMessage (MapiMessage message)
+		{
+			int next = Items ().Count + 1;
+			while (System.IO.Directory.EnumerateFiles (Directory, next + ".*").Any ())
+				next++;
+			string file = System.IO.Path.Combine (Directory, next.ToString ());
+			if (message.Mime != null) {
+				using var stream = File.Create (file + ".eml");
+				message.Mime.WriteTo (stream);
+			} else
+				File.WriteAllText (file + (message.ItemText.Contains ("BEGIN:VCARD") ? ".vcf" : ".ics"), message.ItemText);
+		}
 	}
 
 	public class PersonalStorage : IDisposable
@@ -95,27 +126,40 @@ namespace Aspose.Email.Storage.Pst
 		static PersonalStorage ()
 		{
 			AppDomain.CurrentDomain.ProcessExit += (s, e) => {
+				lock (created)
+					foreach (var storage in created.Values.ToList ())
+						storage.Dispose ();
 				lock (temporary)
 					foreach (string dir in temporary.ToList ())
 						RemoveTree (dir);
 			};
 		}
 
+		/// <summary>The storages this program creates, by path; each is written out when it is disposed or read, and at exit.</summary>
+		static readonly Dictionary<string, PersonalStorage> created = new Dictionary<string, PersonalStorage> ();
+
 		/// <summary>The temporary folder that holds the unpacked tree; its one directory is the root folder.</summary>
 		readonly string work;
+		/// <summary>For a created storage: the container file it is written to, and the store's name.</summary>
+		readonly string target;
+		internal string displayName;
 
-		PersonalStorage (string work)
+		PersonalStorage (string work, string target = null)
 		{
 			this.work = work;
+			this.target = target;
 			Store = new MessageStore (this);
 		}
 
-		public FolderInfo RootFolder => new FolderInfo (System.IO.Directory.GetDirectories (work).Single ());
+		public FolderInfo RootFolder => target != null ? new FolderInfo (System.IO.Path.Combine (work, "root"), displayName) : new FolderInfo (System.IO.Directory.GetDirectories (work).Single ());
 		public MessageStore Store { get; }
 
 		/// <summary>Opens a PST/OST file (through readpst) or a container this stand-in wrote.</summary>
 		public static PersonalStorage FromFile (string path, bool writable)
 		{
+			lock (created)
+				if (created.TryGetValue (System.IO.Path.GetFullPath (path), out var open))
+					open.Write ();
 			byte [] magic = new byte [4];
 			using (var file = File.OpenRead (path))
 				file.ReadExactly (magic, 0, Math.Min (4, (int)file.Length));
@@ -136,17 +180,18 @@ namespace Aspose.Email.Storage.Pst
 			}
 		}
 
+		/// <summary>Runs readpst in one process (-j 0): with parallel jobs it can end before its output is complete.</summary>
 		static void Unpack (string path, string work)
 		{
 			var start = new ProcessStartInfo ("readpst") { RedirectStandardError = true, RedirectStandardOutput = true };
-			foreach (string arg in new [] { "-e", "-cv", "-8", "-q", "-o", work, path })
+			foreach (string arg in new [] { "-j", "0", "-e", "-cv", "-8", "-q", "-o", work, path })
 				start.ArgumentList.Add (arg);
 			using var process = Process.Start (start);
 			process.StandardOutput.ReadToEnd ();
 			string errors = process.StandardError.ReadToEnd ();
 			process.WaitForExit ();
 			if (process.ExitCode != 0)
-				throw new InvalidDataException ("readpst could not read " + path + ": " + errors.Trim ());
+				throw new InvalidDataException ("readpst could not read " + path + " (exit " + process.ExitCode + "): " + errors.Trim ());
 		}
 
 		static string NewWorkFolder ()
@@ -169,22 +214,91 @@ namespace Aspose.Email.Storage.Pst
 				temporary.Remove (dir);
 		}
 
-		public static PersonalStorage Create (string path, FileFormatVersion version) => throw new NotImplementedException ("comes with the PST export");
+		/// <summary>
+		/// A new, empty storage. No served package writes PST, so this stand-in writes a zip container
+		/// of the folder tree (a file per item) at the path, which FromFile reads back.
+		/// </summary>
+		public static PersonalStorage Create (string path, FileFormatVersion version)
+		{
+			string work = NewWorkFolder ();
+			System.IO.Directory.CreateDirectory (System.IO.Path.Combine (work, "root"));
+			var storage = new PersonalStorage (work, System.IO.Path.GetFullPath (path)) { displayName = System.IO.Path.GetFileNameWithoutExtension (path) };
+			storage.Write ();
+			lock (created)
+				created [storage.target] = storage;
+			return storage;
+		}
+
+		/// <summary>Writes the container: the root folder under the store's name, with every folder and item file below it.</summary>
+		internal void Write ()
+		{
+			string root = RootFolder.Directory, temp = target + ".part";
+			using (var zip = ZipFile.Open (temp, ZipArchiveMode.Create)) {
+				zip.CreateEntry (displayName + "/");
+				foreach (string dir in System.IO.Directory.GetDirectories (root, "*", SearchOption.AllDirectories))
+					zip.CreateEntry (displayName + "/" + System.IO.Path.GetRelativePath (root, dir) + "/");
+				foreach (string file in System.IO.Directory.GetFiles (root, "*", SearchOption.AllDirectories))
+					zip.CreateEntryFromFile (file, displayName + "/" + System.IO.Path.GetRelativePath (root, file));
+			}
+			File.Move (temp, target, true);
+		}
 
 		/// <summary>The item in the file that holds it: a mail, or the message carrying a contact or calendar item.</summary>
 		public MapiMessage ExtractMessage (MessageInfo info) => MapiMessage.FromItemFile (info.Path);
 
-		public void Dispose () => RemoveTree (work);
+		public void Dispose ()
+		{
+			if (target != null && System.IO.Directory.Exists (work)) {
+				Write ();
+				lock (created)
+					created.Remove (target);
+			}
+			RemoveTree (work);
+		}
 	}
 }
 
 namespace Aspose.Email.Storage.Mbox
 {
+	/// <summary>Writes messages to an mbox file in the mboxrd form.</summary>
 	public class MboxrdStorageWriter : IDisposable
 	{
-		public MboxrdStorageWriter (Stream stream, bool leaveOpen) => throw new NotImplementedException ("comes with the MBOX export");
-		public MboxrdStorageWriter (string path, bool leaveOpen) => throw new NotImplementedException ("comes with the MBOX export");
-		public void WriteMessage (MailMessage message) => throw new NotImplementedException ("comes with the MBOX export");
-		public void Dispose () { }
+		readonly Stream stream;
+		readonly bool leaveOpen;
+
+		public MboxrdStorageWriter (Stream stream, bool leaveOpen)
+		{
+			this.stream = stream;
+			this.leaveOpen = leaveOpen;
+		}
+
+		public MboxrdStorageWriter (string path, bool leaveOpen) : this (File.Create (path), false) { }
+
+		/// <summary>
+		/// A "From " line with the sender and the date, the message with every line that starts
+		/// with any number of '>' and "From " given one more '>', then an empty line.
+		/// </summary>
+		public void WriteMessage (MailMessage message)
+		{
+			var eml = new MemoryStream ();
+			message.Save (eml, SaveOptions.DefaultEml);
+			string text = Encoding.UTF8.GetString (eml.ToArray ()).Replace ("\r\n", "\n");
+			var output = new StringBuilder ();
+			string sender = message.From?.Address is string a && a.Length > 0 ? a : "MAILER-DAEMON";
+			DateTime date = message.Date == default ? DateTime.UtcNow : message.Date;
+			output.Append ("From ").Append (sender).Append (' ').Append (date.ToString ("ddd MMM d HH:mm:ss yyyy", System.Globalization.CultureInfo.InvariantCulture)).Append ('\n');
+			foreach (string line in text.TrimEnd ('\n').Split ('\n'))
+				output.Append (System.Text.RegularExpressions.Regex.IsMatch (line, "^>*From ") ? ">" + line : line).Append ('\n');
+			output.Append ('\n');
+			byte [] bytes = Encoding.UTF8.GetBytes (output.ToString ());
+			stream.Write (bytes, 0, bytes.Length);
+			stream.Flush ();
+		}
+
+		public void Dispose ()
+		{
+			if (!leaveOpen)
+				stream.Dispose ();
+		}
 	}
 }
