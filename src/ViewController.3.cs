@@ -12,13 +12,33 @@ namespace MacMBoxExport
 	public partial class ViewController : NSViewController
 	{
         /// <summary>
-        /// Placeholder that completes at once and always returns 0.
+        /// Signs in to the target mailbox through MSAL (GraphTokenProviderTar, kept in
+        /// Constants.tokenProviderTar for the later refresh), leaving the token in
+        /// Constants.resultTar. Returns 0 on success and 1 on failure; Constants.iAsyncThreadRet
+        /// is set to 1 on every path.
         /// </summary>
         public async System.Threading.Tasks.Task<int> Tab2EWS_LoginO()
         {
-            await System.Threading.Tasks.Task.CompletedTask;
+            int iRet = 1;
+            try
+            {
+                AccessParameters ap = new AccessParameters();
+                ap.TenantId = Constants.DT;
+                ap.ClientId = Constants.DC;
+                ap.ClientSecret = Constants.TC;
+                ap.UserId = "";
 
-			return (0);
+                Constants.tokenProviderTar = new GraphTokenProviderTar(ap);
+                await System.Threading.Tasks.Task.Run(() => Constants.tokenProviderTar.GetAccessToken());
+                if (Constants.resultTar != null && Constants.resultTar.AccessToken != null)
+                    iRet = 0;
+            }
+            catch (Exception e)
+            {
+                Log.WriteErrorLog(" " + string.Format("{0} exception caught", new object[] { e }) + " in VC.T2EL.001");
+            }
+            Constants.iAsyncThreadRet = 1;
+			return (iRet);
 		}
 
 		public void BringWindowFront()

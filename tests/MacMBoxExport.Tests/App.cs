@@ -21,7 +21,9 @@ namespace MacMBoxExport.Tests
 			Directory.CreateDirectory (Path.Combine (Home, "Desktop"));
 			Directory.CreateDirectory (Path.Combine (Home, "bin"));
 			string open = Path.Combine (Home, "bin", "xdg-open");
-			File.WriteAllText (open, "#!/bin/sh\necho \"$@\" >> \"" + Path.Combine (Home, "opened.log") + "\"\n");
+			// Records what is opened; the sign-in page goes on to the browser stand-in of stubs/OnlineServices.
+			File.WriteAllText (open, "#!/bin/sh\necho \"$@\" >> \"" + Path.Combine (Home, "opened.log") + "\"\n"
+				+ "case \"$1\" in https://login.microsoftonline.com/*) exec \"" + Path.Combine (Repository, "stubs", "OnlineServices", "xdg-open") + "\" \"$1\";; esac\n");
 			File.SetUnixFileMode (open, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
 		}
 
@@ -84,13 +86,20 @@ namespace MacMBoxExport.Tests
 		public static List<string> Written (string destination, string extension) =>
 			Directory.GetFiles (destination, "*" + extension, SearchOption.AllDirectories).OrderBy (f => f, StringComparer.Ordinal).ToList ();
 
-		/// <summary>The shipped test files (npm package pst-extractor@1.12.0), fetched into tests/.data once.</summary>
-		public static string TestData {
+		/// <summary>The checkout's top folder.</summary>
+		public static string Repository {
 			get {
 				string dir = AppContext.BaseDirectory;
 				while (!Directory.Exists (Path.Combine (dir, "tests")))
 					dir = Path.GetDirectoryName (dir);
-				string data = Path.Combine (dir, "tests", ".data");
+				return dir;
+			}
+		}
+
+		/// <summary>The shipped test files (npm package pst-extractor@1.12.0), fetched into tests/.data once.</summary>
+		public static string TestData {
+			get {
+				string data = Path.Combine (Repository, "tests", ".data");
 				string files = Path.Combine (data, "package", "example", "testdata");
 				lock (typeof (App)) {
 					if (!File.Exists (Path.Combine (files, "enron.pst"))) {

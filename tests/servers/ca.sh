@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
-# Test servers' TLS: a local CA (trusted system-wide), a certificate for localhost and for the names
-# given as arguments, and the CA's CRL served over plain HTTP on 127.0.0.1:18080, where the
-# certificate's CRL distribution point names it. Usage: ca.sh NAME... ; prints the state folder.
+# Test servers' TLS: a local CA (trusted system-wide), a certificate LABEL.crt/LABEL.key for localhost
+# and the names given, and the CA's CRL served over plain HTTP on 127.0.0.1:18080, where the
+# certificate's CRL distribution point names it. Usage: ca.sh LABEL NAME... ; prints the state folder.
 set -euo pipefail
 state=/var/tmp/mmx-servers
 mkdir -p "$state/ca"
@@ -25,14 +25,16 @@ CNF
 fi
 openssl ca -config ca.cnf -gencrl -keyfile ca.key -cert ca.crt -out ca.crl.pem 2>/dev/null
 openssl crl -in ca.crl.pem -outform DER -out ca.crl
+label=$1
+shift
 names="DNS:localhost,IP:127.0.0.1"
 for n in "$@"; do names="$names,DNS:$n"; done
-if [ ! -f server.crt ] || [ "$(cat server.names 2>/dev/null)" != "$names" ]; then
-	openssl req -newkey rsa:2048 -nodes -keyout server.key -out server.csr -subj "/CN=localhost" 2>/dev/null
-	openssl x509 -req -in server.csr -CA ca.crt -CAkey ca.key -CAcreateserial -out server.crt -days 3650 -extfile <(printf "subjectAltName=%s\nbasicConstraints=CA:FALSE\nextendedKeyUsage=serverAuth\ncrlDistributionPoints=URI:http://127.0.0.1:18080/ca.crl\n" "$names") 2>/dev/null
-	echo "$names" > server.names
+if [ ! -f "$label.crt" ] || [ "$(cat "$label.names" 2>/dev/null)" != "$names" ]; then
+	openssl req -newkey rsa:2048 -nodes -keyout "$label.key" -out "$label.csr" -subj "/CN=localhost" 2>/dev/null
+	openssl x509 -req -in "$label.csr" -CA ca.crt -CAkey ca.key -CAcreateserial -out "$label.crt" -days 3650 -extfile <(printf "subjectAltName=%s\nbasicConstraints=CA:FALSE\nextendedKeyUsage=serverAuth\ncrlDistributionPoints=URI:http://127.0.0.1:18080/ca.crl\n" "$names") 2>/dev/null
+	echo "$names" > "$label.names"
 fi
-chmod 644 server.key
+chmod 644 "$label.key"
 if ! curl -sf -o /dev/null http://127.0.0.1:18080/ca.crl; then
 	nohup python3 -m http.server 18080 --bind 127.0.0.1 --directory "$state/ca" >"$state/crl-http.log" 2>&1 &
 	echo $! > "$state/crl-http.pid"

@@ -6,7 +6,7 @@
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
 command -v dovecot >/dev/null || DEBIAN_FRONTEND=noninteractive apt-get install -y -qq dovecot-imapd >/dev/null
-state=$("$here/ca.sh" imap.gmail.com imap.mail.yahoo.com)
+state=$("$here/ca.sh" imap imap.gmail.com imap.mail.yahoo.com)
 for name in imap.gmail.com imap.mail.yahoo.com; do
 	grep -q "127.0.0.1 $name" /etc/hosts || echo "127.0.0.1 $name" >> /etc/hosts
 done
@@ -20,8 +20,8 @@ listen = 127.0.0.1
 base_dir = $state/dovecot/run
 log_path = $state/dovecot/dovecot.log
 ssl = required
-ssl_cert = <$state/ca/server.crt
-ssl_key = <$state/ca/server.key
+ssl_cert = <$state/ca/imap.crt
+ssl_key = <$state/ca/imap.key
 auth_mechanisms = plain login
 passdb {
   driver = passwd-file
