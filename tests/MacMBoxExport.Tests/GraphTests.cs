@@ -19,22 +19,12 @@ namespace MacMBoxExport.Tests
 		static JsonObject State () => (JsonObject)JsonNode.Parse (service.GetStringAsync ("https://graph.microsoft.com/_stub/state").Result);
 		static IEnumerable<JsonNode> Items (JsonObject state, string kind) => state [kind]?.AsArray () ?? new JsonArray ();
 
-		static string Contacts (App app)
-		{
-			string folder = Path.Combine (app.Home, "store", "Store", "Contacts");
-			Directory.CreateDirectory (folder);
-			File.WriteAllText (Path.Combine (folder, "1.vcf"), "BEGIN:VCARD\r\nVERSION:3.0\r\nFN:Anna Berg\r\nN:Berg;Anna;;;\r\nEMAIL:anna@example.com\r\nTEL;TYPE=CELL:+1 555 0101\r\nEND:VCARD\r\n");
-			string path = Path.Combine (app.Home, "contacts.pst");
-			System.IO.Compression.ZipFile.CreateFromDirectory (Path.Combine (app.Home, "store"), path);
-			return path;
-		}
-
 		[Fact]
 		public void Office365UploadMakesTheFoldersMessagesContactsAndEvents ()
 		{
 			Service ("reset");
 			var app = new App ();
-			app.Export ($"{Contacts (app)} {Path.Combine (App.TestData, "pstextractortest@outlook.com.ost")}", "Office 365", tab3: new [] { "type Tab3Box4EditEmail tester@outlook.com" });
+			app.Export ($"{MailboxTests.Container (app, new Dictionary<string, string> { ["Store/Contacts/1.vcf"] = MailboxTests.Bo })} {Path.Combine (App.TestData, "pstextractortest@outlook.com.ost")}", "Office 365", tab3: new [] { "type Tab3Box4EditEmail tester@outlook.com" });
 			Assert.Contains ("login.microsoftonline.com/common/oauth2/v2.0/authorize", app.Opened);
 			Assert.Contains ("| 0 | 1 | 0 | 0 | Complete", app.Output);
 			Assert.Contains ("| 12 | 0 | 34 | 0 | Complete", app.Output);
@@ -47,9 +37,9 @@ namespace MacMBoxExport.Tests
 			Assert.Equal (10, Items (state, "messages").Count (m => (string)m ["parentFolderId"] == (string)inbox ["id"]));
 			Assert.Contains (Items (state, "messages"), m => m ["attachments"]?.AsArray ().Count > 0 || Items (state, "attachments").Any (a => (string)a ["messageId"] == (string)m ["id"]));
 
-			var anna = Items (state, "contacts").Single ();
-			Assert.Equal ("Anna Berg", (string)anna ["displayName"]);
-			Assert.EndsWith ("/Store/Contacts", (string)Items (state, "contactFolders").Single (f => (string)f ["id"] == (string)anna ["parentFolderId"]) ["displayName"]);
+			var bo = Items (state, "contacts").Single ();
+			Assert.Equal ("Bo Chen", (string)bo ["displayName"]);
+			Assert.EndsWith ("/Store/Contacts", (string)Items (state, "contactFolders").Single (f => (string)f ["id"] == (string)bo ["parentFolderId"]) ["displayName"]);
 
 			var holidays = Items (state, "calendars").Single (c => ((string)c ["name"]).EndsWith ("/Calendar/United States holidays"));
 			// The trial: the first 25 of the holidays.

@@ -19,10 +19,10 @@ namespace MacMBoxExport.Tests
 
 		const string Anna = "BEGIN:VCARD\r\nVERSION:3.0\r\nFN:Anna Berg\r\nN:Berg;Anna;;;\r\nORG:Acme;Sales\r\nTITLE:Manager\r\nEMAIL;TYPE=INTERNET:anna@example.com\r\n"
 			+ "TEL;TYPE=WORK,VOICE:+1 555 0100\r\nTEL;TYPE=CELL:+1 555 0101\r\nADR;TYPE=WORK:;;1 Main St;Spring\r\n field;IL;62701;USA\r\nNOTE:Met at the fair\\, 2020\r\nEND:VCARD\r\n";
-		const string Bo = "BEGIN:VCARD\r\nVERSION:2.1\r\nFN:Bo Chen\r\nN:Chen;Bo\r\nEMAIL;INTERNET:bo@example.com\r\nTEL;HOME;FAX:+1 555 0199\r\nEND:VCARD\r\n";
+		internal const string Bo = "BEGIN:VCARD\r\nVERSION:2.1\r\nFN:Bo Chen\r\nN:Chen;Bo\r\nEMAIL;INTERNET:bo@example.com\r\nTEL;HOME;FAX:+1 555 0199\r\nEND:VCARD\r\n";
 
 		/// <summary>A stand-in container (the form PersonalStorage.Create writes) holding these item files.</summary>
-		static string Container (App app, Dictionary<string, string> items)
+		internal static string Container (App app, Dictionary<string, string> items)
 		{
 			string folder = Path.Combine (app.Home, "store");
 			foreach (var item in items) {

@@ -64,6 +64,10 @@ namespace MacMBoxExport.Tests
 			Assert.DoesNotContain ("x.pst", output);
 			Assert.Contains ("[x] enron.pst", output);
 			Assert.Contains ("x.pst is left out", File.ReadAllText (Path.Combine (app.ReportFolder, "ErrorLog.txt")));
+			// The file after it takes the first index, so its folders are found by the export.
+			app.Export ($"{bad} {Enron}", "EML");
+			Assert.Contains ("enron.pst | 49 | 0 | 0 | 0 | Complete", app.Output);
+			Assert.DoesNotContain ("x.pst |", app.Output);
 		}
 
 		[Fact]
