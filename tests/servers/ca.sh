@@ -20,6 +20,8 @@ crlnumber = $state/ca/crlnumber
 default_md = sha256
 default_crl_days = 3650
 CNF
+fi
+if ! cmp -s ca.crt /usr/local/share/ca-certificates/mmx-test-ca.crt; then
 	cp ca.crt /usr/local/share/ca-certificates/mmx-test-ca.crt
 	update-ca-certificates >/dev/null 2>&1
 fi
