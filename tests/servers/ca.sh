@@ -7,7 +7,8 @@ state=/var/tmp/mmx-servers
 mkdir -p "$state/ca"
 cd "$state/ca"
 if [ ! -f ca.key ]; then
-	openssl req -x509 -newkey rsa:2048 -nodes -keyout ca.key -out ca.crt -days 3650 -subj "/CN=MacMBoxExport test CA" \
+	# The CA's name is new each time it is made, so no CRL that .NET cached for an earlier CA matches it.
+	openssl req -x509 -newkey rsa:2048 -nodes -keyout ca.key -out ca.crt -days 3650 -subj "/CN=MacMBoxExport test CA $(date +%s)" \
 		-addext "basicConstraints=critical,CA:TRUE" -addext "keyUsage=critical,keyCertSign,cRLSign" 2>/dev/null
 	: > index.txt
 	echo 1000 > crlnumber
