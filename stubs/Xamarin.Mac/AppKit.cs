@@ -144,8 +144,6 @@ namespace AppKit
 	public class NSProgressIndicator : NSView
 	{
 		public double DoubleValue { get; set; }
-		public double MaxValue { get; set; } = 100;
-		public bool Indeterminate { get; set; }
 		public bool Animating => MainLoop.IsAnimating (this);
 		public void StartAnimation (NSObject sender) => MainLoop.SetAnimating (this, true);
 		public void StopAnimation (NSObject sender) => MainLoop.SetAnimating (this, false);
@@ -191,7 +189,7 @@ namespace AppKit
 		internal readonly SortedSet<nuint> selection = new SortedSet<nuint> ();
 		public NSIndexSet SelectedRows => new NSIndexSet (selection);
 
-		public virtual void ReloadData () { selection.Clear (); }
+		public void ReloadData () { selection.Clear (); }
 		public void ScrollRowToVisible (nint row) { }
 		/// <summary>No cell views are kept for reuse here, so every row builds its own.</summary>
 		public NSView MakeView (string identifier, NSObject owner) => null;
@@ -320,7 +318,8 @@ namespace AppKit
 		public static NSApplication SharedApplication { get; } = new NSApplication ();
 		public NSApplicationDelegate Delegate { get; set; }
 		public void ActivateIgnoringOtherApps (bool flag) { }
-		public static void Init () => MainLoop.Init ();
+		/// <summary>Nothing to set up here: the main loop starts with Main.</summary>
+		public static void Init () { }
 		public static void Main (string [] args) => Host.Run (args);
 	}
 }

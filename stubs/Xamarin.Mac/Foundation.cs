@@ -41,9 +41,6 @@ namespace Foundation
 		/// <summary>Queues the action to the host's main loop.</summary>
 		public void BeginInvokeOnMainThread (Action action) => MainLoop.Post (action);
 
-		/// <summary>Runs the action on the host's main loop and waits for it.</summary>
-		public void InvokeOnMainThread (Action action) => MainLoop.Send (action);
-
 		public virtual void Dispose () { }
 	}
 
