@@ -538,8 +538,8 @@ namespace MacMBoxExport
 
         /// <summary>
         /// Same flow as OnExportComplete, but with a single error message. For local targets it
-        /// also opens strDestFilePathTab3 through "open", with backslashes and quotes escaped and a
-        /// null path treated as empty.
+        /// also opens strDestFilePathTab3 (a null path treated as empty) through the shell, after
+        /// the destination folder.
         /// </summary>
         public void OnExportCompleteInCaseOfError()
         {

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -39,6 +40,12 @@ namespace MacMBoxExport.Tests
 			Assert.Contains ("POWER MART", Text (powerMart));
 			if (type == "EMLX")
 				Assert.Equal (Text (powerMart).IndexOf ("<?xml") - Text (powerMart).IndexOf ('\n') - 1, int.Parse (File.ReadLines (powerMart).First ()));
+			if (type == "EML") {
+				// The item is dated Mon, 29 Oct 2001 19:52:40 -0800 and keeps its own Message-Id.
+				var cirque = MimeKit.MimeMessage.Load (files.Single (f => Path.GetFileName (f).StartsWith ("Cirque du Soleil")));
+				Assert.Equal (new System.DateTimeOffset (2001, 10, 29, 19, 52, 40, System.TimeSpan.FromHours (-8)), cirque.Date);
+				Assert.Equal ("CTBITLRPOWHBS4AJABL1YK4IP2J3324IA@zlsvr22", cirque.MessageId);
+			}
 		}
 
 		[Fact]
@@ -63,6 +70,9 @@ namespace MacMBoxExport.Tests
 			Assert.StartsWith ("%PDF", oba);
 			Assert.Contains ("/EmbeddedFiles", oba);
 			Assert.Contains ("/ca 0.49", oba);
+			// The body's 321-character attribution line wraps onto the page, to its last words.
+			var pdftotext = Process.Start (new ProcessStartInfo ("pdftotext") { ArgumentList = { files.Single (f => Path.GetFileName (f).StartsWith ("New OBA")), "-" }, RedirectStandardOutput = true });
+			Assert.Contains ("(http://www.zlti.com).", pdftotext.StandardOutput.ReadToEnd ());
 		}
 
 		[Fact]

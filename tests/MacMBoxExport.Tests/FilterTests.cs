@@ -32,12 +32,11 @@ namespace MacMBoxExport.Tests
 		public void DateRangeKeepsBothEndDays ()
 		{
 			var app = new App ();
-			var dates = Headers (app.Export (Enron, "EML", null, null, null, "click Tab31Check1", "click Tab31Check1DateRangeCheck",
-				"select SYear 2001", "select SMonth Oct", "select SDate 26", "select EYear 2001", "select EMonth Oct", "select EDate 29"), "Date");
-			Assert.NotEmpty (dates);
-			Assert.All (dates, d => Assert.Matches (@"(26|27|28|29) Oct 2001", d));
-			Assert.Contains (dates, d => d.Contains ("26 Oct"));
-			Assert.Contains (dates, d => d.Contains ("29 Oct"));
+			var names = App.Written (app.Export (Enron, "EML", null, null, null, "click Tab31Check1", "click Tab31Check1DateRangeCheck",
+				"select SYear 2001", "select SMonth Oct", "select SDate 26", "select EYear 2001", "select EMonth Oct", "select EDate 29"), ".eml").Select (Path.GetFileName).ToList ();
+			// The names carry the items' days: 4 messages of 26 Oct 2001, 3 of 29 Oct, none between.
+			Assert.Equal (7, names.Count);
+			Assert.All (names, n => Assert.Matches (@"_(26|29)-10-2001\.eml$", n));
 		}
 
 		[Fact]
