@@ -66,12 +66,13 @@ namespace MacMBoxExport.Tests
 			var app = new App ();
 			var files = App.Written (app.Export (Enron, "PDF", OnlyTwGroup), ".pdf");
 			Assert.Equal (14, files.Count);
-			string oba = File.ReadAllText (files.Single (f => Path.GetFileName (f).StartsWith ("New OBA")), Encoding.Latin1);
+			string obaFile = files.Single (f => Path.GetFileName (f).StartsWith ("New OBA"));
+			string oba = File.ReadAllText (obaFile, Encoding.Latin1);
 			Assert.StartsWith ("%PDF", oba);
 			Assert.Contains ("/EmbeddedFiles", oba);
 			Assert.Contains ("/ca 0.49", oba);
 			// The body's 321-character attribution line wraps onto the page, to its last words.
-			var pdftotext = Process.Start (new ProcessStartInfo ("pdftotext") { ArgumentList = { files.Single (f => Path.GetFileName (f).StartsWith ("New OBA")), "-" }, RedirectStandardOutput = true });
+			var pdftotext = Process.Start (new ProcessStartInfo ("pdftotext") { ArgumentList = { obaFile, "-" }, RedirectStandardOutput = true });
 			Assert.Contains ("(http://www.zlti.com).", pdftotext.StandardOutput.ReadToEnd ());
 		}
 
