@@ -237,7 +237,7 @@ namespace MacMBoxExport
                                     //Attachment's Content-Type Tag...
                                     strAttachment = strAttachment + "OPFAttachmentContentType=" + "\"" + at1.MimeTag + "\"" + " ";
 
-                                    strAttachment = strAttachment + "OPFAttachmentName=" + "\"" + strNewAttachmentFileName + "\"" + " ";
+                                    strAttachment = strAttachment + "OPFAttachmentName=" + "\"" + System.Security.SecurityElement.Escape(strNewAttachmentFileName) + "\"" + " ";
 
                                     string strAttachmentURL = string.Empty;
                                     // This strips the strDestFilePath prefix plus one separator to
@@ -270,7 +270,7 @@ namespace MacMBoxExport
                                             { }
                                         }
                                     }
-                                    strAttachment = strAttachment + "OPFAttachmentURL=" + "\"" + strAttachmentURL + "\"" + "></messageAttachment>";
+                                    strAttachment = strAttachment + "OPFAttachmentURL=" + "\"" + System.Security.SecurityElement.Escape(strAttachmentURL) + "\"" + "></messageAttachment>";
 
                                     strXMLAttachmentList = strXMLAttachmentList + strAttachment;
                                 }
@@ -366,7 +366,7 @@ namespace MacMBoxExport
                                 // IsInline or ContentID attribute is written in this loop.
                                 strAttachment = strAttachment + "OPFAttachmentContentType=" + "\"" + at.ContentType.MediaType + "\"" + " ";
 
-                                strAttachment = strAttachment + "OPFAttachmentName=" + "\"" + strNewAttachmentFileName + "\"" + " ";
+                                strAttachment = strAttachment + "OPFAttachmentName=" + "\"" + System.Security.SecurityElement.Escape(strNewAttachmentFileName) + "\"" + " ";
 
                                 string strAttachmentURL = string.Empty;
                                 strAttachmentURL = strAttachmentFilePath.Remove(0, strDestFilePath.Length + 1);
@@ -390,7 +390,7 @@ namespace MacMBoxExport
                                     }
                                 }
 
-                                strAttachment = strAttachment + "OPFAttachmentURL=" + "\"" + strAttachmentURL + "\"" + "></messageAttachment>";
+                                strAttachment = strAttachment + "OPFAttachmentURL=" + "\"" + System.Security.SecurityElement.Escape(strAttachmentURL) + "\"" + "></messageAttachment>";
 
                                 strXMLAttachmentList = strXMLAttachmentList + strAttachment;
                             }

@@ -40,8 +40,10 @@ namespace MacMBoxExport {
 					for (Int32 iPos = 0; iPos < subDirectories.Length; iPos++) {
 						string strMidRemoved = string.Empty;
 						try {
-							string strFilePath = subDirectories[iPos];
-							string strTemp = subDirectories[iPos];
+							// Only the part below strFolderPath is looked at and renamed; the
+							// folders above it are not the archive's.
+							string strFilePath = subDirectories[iPos].Remove(0, strFolderPath.Length + 1);
+							string strTemp = strFilePath;
 							bool bRename = false;
 							int lastIndex = 0;
 							if (lastIndex != -1) {
@@ -116,7 +118,7 @@ namespace MacMBoxExport {
 								// Directory.Move is used for both folders and files. A file entry
 								// that needs renaming will throw here, and that failure is logged
 								// below.
-								Directory.Move(subDirectories[iPos], strTemp);
+								Directory.Move(subDirectories[iPos], strFolderPath + "/" + strTemp);
 								bIsDirFound = true;
 							}
 						}
@@ -142,7 +144,7 @@ namespace MacMBoxExport {
 						// folders get a trailing "/" so they can be told apart from files.
 						strFilename = subDir.Remove(0, strFolderPath.Length +1);
 
-						if (fiFile.Attributes == System.IO.FileAttributes.Directory) {
+						if (fiFile.Attributes.HasFlag(System.IO.FileAttributes.Directory)) {
 							strFilename += "/";
 						}
 						iCount++;
@@ -166,7 +168,7 @@ namespace MacMBoxExport {
 						Int32 iFileLen = 0;
 						try {
 
-							if (fiFile.Attributes != System.IO.FileAttributes.Directory) {
+							if (!fiFile.Attributes.HasFlag(System.IO.FileAttributes.Directory)) {
 								byte[] byteArray = System.IO.File.ReadAllBytes(subDir);
 								UInt32 crc2 = Crc32.CountCrc(byteArray);
 								byte[] byteCrc2 = { 0, 0, 0, 0 };
@@ -244,7 +246,7 @@ namespace MacMBoxExport {
 
 						//file content
 
-						if (fiFile.Attributes != System.IO.FileAttributes.Directory) {
+						if (!fiFile.Attributes.HasFlag(System.IO.FileAttributes.Directory)) {
 							// The file is read again here, and these are the bytes actually
 							// stored. If the file changed after the checksum was taken, the stored
 							// data will not match the checksum or the length.
@@ -264,8 +266,8 @@ namespace MacMBoxExport {
 
 				byte[] oldfooter = {80, 75, 1, 2, 45, 0, 10, 0, 0, 8, 0, 0 };
 
-				// This is the index into lstOffset. It goes up only when an entry finishes without
-				// an exception, so one failed entry shifts every later offset by one.
+				// This is the index into lstOffset. It goes up for every entry, also one that
+				// fails, so each index block points at its own entry's local block.
 				Int32 iFooterFileSerialNumber = 0;
 				iCount = 0;
 				foreach (string subDir in subDirectories) {
@@ -274,7 +276,7 @@ namespace MacMBoxExport {
 						string strFilename = string.Empty;
 						strFilename = subDir.Remove(0, strFolderPath.Length + 1);
 
-						if (fiFile.Attributes == System.IO.FileAttributes.Directory) {
+						if (fiFile.Attributes.HasFlag(System.IO.FileAttributes.Directory)) {
 							strFilename += "/";
 						}
 						iCount++;
@@ -295,7 +297,7 @@ namespace MacMBoxExport {
 						Int32 iFileLen = 0;
 						try {
 
-							if (fiFile.Attributes != System.IO.FileAttributes.Directory) {
+							if (!fiFile.Attributes.HasFlag(System.IO.FileAttributes.Directory)) {
 								byte[] byteArray = System.IO.File.ReadAllBytes(subDir);
 								UInt32 crc2 = Crc32.CountCrc(byteArray);
 								byte[] byteCrc2 = { 0, 0, 0, 0 };
@@ -392,6 +394,7 @@ namespace MacMBoxExport {
 					catch (Exception exp) {
 						string strMessage = string.Format("{0} exception caught", exp);
 						Log.WriteErrorLog(" " + strMessage + " COF09");
+						iFooterFileSerialNumber++;
 					}
 				}
 
@@ -636,25 +639,24 @@ namespace MacMBoxExport {
 				catch {
 					message = message + ch + ch + delimeter;
 				}
-				try { message = message + ch + mapiMessageItem.Subject + ch + delimeter; }
+				try { message = message + ch + mapiMessageItem.Subject.Replace("\"", "\"\"") + ch + delimeter; }
 				catch { message = message + ch + ch + delimeter; }
 
 				try {
 					string strbody = mapiMessageItem.Body;
 
-					// Quotes in the body are doubled, as CSV requires. The other fields are not
-					// escaped, so a quote in a subject or address will break the line.
+					// Quotes are doubled in every field, as CSV requires.
 					strbody = strbody.Replace("\"", "\"\"");
 					message = message + ch + strbody + ch + delimeter;
 				}
 				catch {
 					message = message + ch + ch + delimeter;
 				}
-				try { message = message + ch + mapiMessageItem.SenderEmailAddress + ch + delimeter; }
+				try { message = message + ch + mapiMessageItem.SenderEmailAddress.Replace("\"", "\"\"") + ch + delimeter; }
 				catch { message = message + ch + ch + delimeter; }
-				try { message = message + ch + mapiMessageItem.DisplayTo + ch + delimeter; }
+				try { message = message + ch + mapiMessageItem.DisplayTo.Replace("\"", "\"\"") + ch + delimeter; }
 				catch { message = message + ch + ch + delimeter; }
-				try { message = message + ch + mapiMessageItem.DisplayCc + ch + delimeter; }
+				try { message = message + ch + mapiMessageItem.DisplayCc.Replace("\"", "\"\"") + ch + delimeter; }
 				catch { message = message + ch + ch + delimeter; }
 			}
 			catch { }

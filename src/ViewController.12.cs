@@ -41,6 +41,7 @@ namespace MacMBoxExport
 					csvWriter.WriteField(" ");
 					csvWriter.WriteField(" ");
 					csvWriter.WriteField(" ");
+					csvWriter.WriteField(" ");
 				}
 
 				try
@@ -364,6 +365,9 @@ namespace MacMBoxExport
 				}
 				catch
 				{
+					// Notes that cannot be read still take their three columns.
+					csvWriter.WriteField(" ");
+					csvWriter.WriteField(" ");
 					csvWriter.WriteField(" ");
 				}
 

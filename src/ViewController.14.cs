@@ -466,6 +466,11 @@ namespace MacMBoxExport {
 					int flag = 0;
 					foreach (var filePath in url) {
 						string name = filePath.Path;
+						// A file that is not a .pst or .ost is left out, and the warning below shows.
+						if (!name.EndsWith (".pst", StringComparison.OrdinalIgnoreCase) && !name.EndsWith (".ost", StringComparison.OrdinalIgnoreCase)) {
+							flag = 1;
+							continue;
+						}
 						// Paths already in inputList are skipped, so picking the same file twice
 						// keeps one row.
 						if (!FindFileInInputList (name)) {

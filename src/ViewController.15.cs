@@ -121,9 +121,11 @@ namespace MacMBoxExport
 
                 // No needs to call the interactive overload if the specified scopes is the same as the returned access token.
 
+                // GetAwaiter().GetResult() throws the service error itself, not wrapped in an
+                // AggregateException, so the invalid-scope filter below can match it.
                 Constants.resultTar = _app.AcquireTokenSilent(scope1, account)
                     .WithForceRefresh(true)
-                                .ExecuteAsync().Result;
+                                .ExecuteAsync().GetAwaiter().GetResult();
                 Console.WriteLine("Token acquired");
             }
             catch (MsalServiceException e) when (e.Message.Contains("AADSTS70011"))

@@ -606,9 +606,8 @@ namespace MacMBoxExport
                                                                     storageWriter1.Dispose();
                                                                 }
                                                                 BeginInvokeOnMainThread(() => { MboxErrorAlert(); });
-                                                                iFileCount++;
-                                                                iFileCountForDispaly++;
-                                                                continue;
+                                                                // The catch below skips this input.
+                                                                throw;
                                                             }
                                                         }
                                                         else
@@ -621,9 +620,7 @@ namespace MacMBoxExport
                                                 {
                                                     string exMsg = String.Format("{0} exception caught", ex);
                                                     Log.WriteErrorLog(" " + exMsg + " in VC.Thread0210");
-                                                    iFileCount++;
-                                                    iFileCountForDispaly++;
-                                                    continue;
+                                                    throw;
                                                 }
                                             }
                                         }
@@ -637,10 +634,16 @@ namespace MacMBoxExport
                                 {
                                     string exMsg = String.Format("{0} exception caught", ex);
                                     Log.WriteErrorLog(" " + exMsg + " in VC.Thread02011");
+                                    // The input gets zero counts and "Failed", and the file and
+                                    // input counters both move on (the display counter already
+                                    // has). The continue skips its conversion and its log lines.
+                                    TotEmailCountList.Insert(inputOSTFilesListCounter, 0);
+                                    TotContactCountList.Insert(inputOSTFilesListCounter, 0);
+                                    TotCalendarCountList.Insert(inputOSTFilesListCounter, 0);
+                                    TotOtherCountList.Insert(inputOSTFilesListCounter, 0);
+                                    ExportedStatusList[iFileCount] = "Failed";
+                                    inputOSTFilesListCounter++;
                                     iFileCount++;
-                                    iFileCountForDispaly++;
-                                    // The continue skips this input's conversion and its log
-                                    // lines.
                                     continue;
                                 }
                             }

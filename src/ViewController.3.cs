@@ -186,7 +186,7 @@ namespace MacMBoxExport
 						}
 					}
 				}
-				while (folders.Value != null)
+				while (folders?.Value != null)
 				{
 					for (int i = 0; i < folders.Value.Count; i++)
 					{
@@ -425,7 +425,7 @@ namespace MacMBoxExport
 
 			// Success is judged only by resultTar holding an access token after the refresh; the
 			// client is rebuilt only then, so later requests carry the new token.
-			if (Constants.resultTar.AccessToken == null)
+			if (Constants.resultTar?.AccessToken == null)
 			{
                 return (false);
 			}
@@ -502,13 +502,12 @@ namespace MacMBoxExport
                                             emesg.IndexOf("the token is expired", 0) != -1
                                            )
                                         {
-                                            // A break here leaves the outer path loop, so
-                                            // CreateFolderOut returns the Id reached so far rather
-                                            // than an empty string.
+                                            // A failed refresh leaves this level unresolved, so
+                                            // CreateFolderOut returns an empty string.
                                             if (!RefreshOTar())
                                             {
                                                 Log.WriteErrorLog("Token Refresh failed 007");
-                                                break;
+                                                return (string.Empty);
                                             }
 											else
 											{
@@ -598,7 +597,7 @@ namespace MacMBoxExport
                                         if (!RefreshOTar())
                                         {
                                             Log.WriteErrorLog("Token Refresh failed 008");
-                                            break;
+                                            return (string.Empty);
                                         }
 										else
 										{
@@ -681,7 +680,7 @@ namespace MacMBoxExport
                                             if (!RefreshOTar())
                                             {
                                                 Log.WriteErrorLog("Token Refresh failed 009");
-                                                break;
+                                                return (string.Empty);
                                             }
 											else
 											{
@@ -759,7 +758,7 @@ namespace MacMBoxExport
                                             if (!RefreshOTar())
                                             {
                                                 Log.WriteErrorLog("Token Refresh failed 0010");
-                                                break;
+                                                return (string.Empty);
                                             }
 											else
 											{

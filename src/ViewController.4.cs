@@ -389,11 +389,10 @@ namespace MacMBoxExport
                         }
                         try
                         {
-                            PersonalStorage pst_OST_PST_FromEml = null;
-                            // Opens the source file read-only (second argument false). The
-                            // converted counters and per-file count lists are reset before the
-                            // folder walk fills them.
-                            pst_OST_PST_FromEml = PersonalStorage.FromFile(FileFullPath, false);
+                            // Opens the source file read-only (second argument false), and
+                            // closes it when this block ends. The converted counters and
+                            // per-file count lists are reset before the folder walk fills them.
+                            using PersonalStorage pst_OST_PST_FromEml = PersonalStorage.FromFile(FileFullPath, false);
                             FolderInfo folderInfoChild = pst_OST_PST_FromEml.RootFolder;
                             this.folderInfo_WriteBkp = parentFolder;
 

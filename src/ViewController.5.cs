@@ -280,7 +280,7 @@ namespace MacMBoxExport
                                         }
                                         if (strDelimeter == ".")
                                             folderPath = folderPath.Replace("/", ".");
-                                        if (strDelimeter == "." && folderPath.Substring(0, 6) != "INBOX.")
+                                        if (strDelimeter == "." && !folderPath.StartsWith("INBOX."))
                                             folderPath = "INBOX." + folderPath;
                                         CreateIMAPFolder(ref folderPath, imapClient);
                                     }
@@ -295,7 +295,7 @@ namespace MacMBoxExport
                                         }
                                         if (strDelimeter == ".")
                                             folderPath = folderPath.Replace("/", ".");
-                                        if (strDelimeter == "." && folderPath.Substring(0, 6) != "INBOX.")
+                                        if (strDelimeter == "." && !folderPath.StartsWith("INBOX."))
                                             folderPath = "INBOX." + folderPath;
                                         CreateIMAPFolder(ref folderPath, imapClient);
                                     }
@@ -313,7 +313,7 @@ namespace MacMBoxExport
                                         }
                                         if (strDelimeter == ".")
                                             folderPath = folderPath.Replace("/", ".");
-                                        if (strDelimeter == "." && folderPath.Substring(0, 6) != "INBOX.")
+                                        if (strDelimeter == "." && !folderPath.StartsWith("INBOX."))
                                             folderPath = "INBOX." + folderPath;
                                         CreateMKIMAPFolder(ref folderPath, imapClientMK);
                                     }
@@ -329,7 +329,7 @@ namespace MacMBoxExport
                                         }
                                         if (strDelimeter == ".")
                                             folderPath = folderPath.Replace("/", ".");
-                                        if (strDelimeter == "." && folderPath.Substring(0, 6) != "INBOX.")
+                                        if (strDelimeter == "." && !folderPath.StartsWith("INBOX."))
                                             folderPath = "INBOX." + folderPath;
                                         CreateMKIMAPFolder(ref folderPath, imapClientMK);
                                     }
@@ -3228,9 +3228,9 @@ namespace MacMBoxExport
                                                     catch (Exception ex)
                                                     {
                                                         string strEx = string.Format("{0} exception caught", ex);
+                                                        // The writer is shared by the folder's
+                                                        // other messages, so it stays open.
                                                         Log.WriteErrorLog(" " + strEx + " in RFS.07605");
-                                                        if (mboxrdStorageWriter is object)
-                                                            mboxrdStorageWriter.Dispose();
                                                     }
                                                 }
                                             }

@@ -510,6 +510,7 @@ namespace MacMBoxExport
                                         // and calendars, and msgImap for mail and filters.
                                         System.IO.MemoryStream msgTempBytes = new System.IO.MemoryStream();
                                         msgPST.Save(msgTempBytes);
+                                        msgTempBytes.Position = 0;
                                         msgImap = MailMessage.Load(msgTempBytes);
 
                                         // Attachment filters: T31C7 skips items that have
@@ -1118,7 +1119,8 @@ namespace MacMBoxExport
                         else if (name == "table")
                         {
                             // Render table rows with tabs between cells
-                            foreach (var row in node.ChildNodes.Where(n => n.Name.ToLowerInvariant() == "tr"))
+                            // Rows inside thead, tbody and tfoot count as the table's own rows.
+                            foreach (var row in node.ChildNodes.SelectMany(n => n.Name.ToLowerInvariant() is "thead" or "tbody" or "tfoot" ? n.ChildNodes : (IEnumerable<HtmlNode>)new[] { n }).Where(n => n.Name.ToLowerInvariant() == "tr"))
                             {
                                 WalkNode(row, sb, listDepth, inPre);
                             }

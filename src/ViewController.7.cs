@@ -253,15 +253,15 @@ namespace MacMBoxExport
 							// The name falls back from the attachment name to the
 							// Content-Disposition file name, then to the content-type name, then
 							// to "Default". This avoids sending an attachment with an empty name.
-							if (attName.Length <= 0)
+							if (string.IsNullOrEmpty(attName))
 							{
 								attName = att.ContentDisposition.FileName;
 							}
-							if (attName.Length <= 0)
+							if (string.IsNullOrEmpty(attName))
 							{
 								attName = attType.Name;
 							}
-							if (attName.Length <= 0)
+							if (string.IsNullOrEmpty(attName))
 							{
 								attName = "Default";
 							}
@@ -509,11 +509,11 @@ namespace MacMBoxExport
 										Log.WriteErrorLog("ListFolders failed - " + errMsg);
 									}
 									string attName = linkedResource.ContentDisposition.FileName;
-									if (attName.Length <= 0)
+									if (string.IsNullOrEmpty(attName))
 									{
 										attName = linkedResource.ContentType.Name;
 									}
-									if (attName.Length <= 0)
+									if (string.IsNullOrEmpty(attName))
 									{
 										attName = "Default";
 									}
@@ -602,11 +602,11 @@ namespace MacMBoxExport
 												fileContent = ms.ToArray();
 											}
 											string attName = linkedResource.ContentDisposition.FileName;
-											if (attName.Length <= 0)
+											if (string.IsNullOrEmpty(attName))
 											{
 												attName = linkedResource.ContentType.Name;
 											}
-											if (attName.Length <= 0)
+											if (string.IsNullOrEmpty(attName))
 											{
 												attName = "Default";
 											}

@@ -300,16 +300,16 @@ namespace MacMBoxExport
                         String name = attachment.Name;
 
                         // Names fall back in order: Name, then the Content-Disposition filename,
-                        // then the Content-Type name, then "Default". A null at any stage throws,
-                        // and that skips every remaining attachment.
-                        if (name.Length  <= 0)
+                        // then the Content-Type name, then "Default"; a null or empty name moves
+                        // on to the next.
+                        if (string.IsNullOrEmpty(name))
                         {
                             name = attachment.ContentDisposition.FileName;
                         }
-                        if (name.Length <= 0)
+                        if (string.IsNullOrEmpty(name))
                         {
                             name = attachment.ContentType.Name;
-                            if (name.Length <= 0)
+                            if (string.IsNullOrEmpty(name))
                             {
                                 name = "Default";
                             }
@@ -591,10 +591,10 @@ namespace MacMBoxExport
                             // disposition filename, then the Content-Type name, then "Default".
                             String namel = linkedResource.ContentDisposition.FileName;
 
-                            if (namel.Length <= 0)
+                            if (string.IsNullOrEmpty(namel))
                             {
                                 namel = linkedResource.ContentType.Name;
-                                if (namel.Length <= 0)
+                                if (string.IsNullOrEmpty(namel))
                                 {
                                     namel = "Default";
                                 }
@@ -703,10 +703,10 @@ namespace MacMBoxExport
 
                                 String namel = linkedResource.ContentDisposition.FileName;
 
-                                if (namel.Length <= 0)
+                                if (string.IsNullOrEmpty(namel))
                                 {
                                     namel = linkedResource.ContentType.Name;
-                                    if (namel.Length <= 0)
+                                    if (string.IsNullOrEmpty(namel))
                                     {
                                         namel = "Default";
                                     }

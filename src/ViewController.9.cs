@@ -104,9 +104,9 @@ namespace MacMBoxExport
             // not found instead of escaping to the caller.
             try
             {
-                if (tar != null)
+                // Every page of the response is compared, following its next link.
+                while (tar != null)
                 {
-                    // Only the calendars in this one response are compared.
                     foreach (var caltar in tar.Value)
                     {
                         // The comparison is ordinal and case-sensitive. If several calendars share
@@ -116,6 +116,11 @@ namespace MacMBoxExport
                             return (caltar.Id);
                         }
                     }
+                    if (string.IsNullOrEmpty(tar.OdataNextLink))
+                    {
+                        break;
+                    }
+                    tar = await Constants.graphClientTar.Me.Calendars.WithUrl(tar.OdataNextLink).GetAsync();
                 }
             }
             catch (Exception e2)

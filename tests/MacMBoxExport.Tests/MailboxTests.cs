@@ -34,6 +34,19 @@ namespace MacMBoxExport.Tests
 			return path;
 		}
 
+		/// <summary>A message whose attachment's name holds an ampersand and quotes.</summary>
+		const string Plans = "From: Anna Berg <anna@example.com>\r\nSubject: Plans\r\nDate: Mon, 29 Oct 2001 19:52:40 -0800\r\nMIME-Version: 1.0\r\n"
+			+ "Content-Type: multipart/mixed; boundary=\"b\"\r\n\r\n--b\r\nContent-Type: text/plain\r\n\r\nSee the list.\r\n--b\r\n"
+			+ "Content-Type: text/plain; name=\"Q&A \\\"v1\\\".txt\"\r\nContent-Disposition: attachment; filename=\"Q&A \\\"v1\\\".txt\"\r\n\r\nquestions\r\n--b--\r\n";
+
+		/// <summary>Adds the input with the button, scans, exports to the type into the destination and shows the window.</summary>
+		static void Export (App app, string add, string input, string type, string destination)
+		{
+			Directory.CreateDirectory (destination);
+			app.Run ($"pick \"{input}\"", $"click {add}", "click NextButton", "wait", "click NextButton", $"select PopupExportType {type}",
+				$"pick \"{destination}\"", "click Tab3Box2DestBrowseButton", "click NextButton", "click NextButton", "wait", "wait", "show");
+		}
+
 		static string Contacts (App app) => Container (app, new Dictionary<string, string> { ["Store/Contacts/1.vcf"] = Anna, ["Store/Contacts/2.vcf"] = Bo });
 
 		static string Row (App app, string file) => app.Output.Split ('\n').Last (l => l.Contains (file + " |"));
@@ -116,6 +129,29 @@ namespace MacMBoxExport.Tests
 		}
 
 		[Fact]
+		public void ThunderbirdFromAFolderMarksAnInputWhoseFoldersCannotBeMadeAndGoesOn ()
+		{
+			var app = new App ();
+			string box = Container (app, new Dictionary<string, string> { ["Store/Inbox/1.eml"] = Plans });
+			string root = Path.Combine (app.Home, "mail");
+			// a/y.pst needs the folder a.sbd where a.sbd/x.pst left a file, and n.pst.sbd/m.pst the
+			// file n.pst.sbd where n.pst made a folder.
+			foreach (string input in new [] { "a.sbd/x.pst", "a/y.pst", "n.pst", "n.pst.sbd/m.pst", "z.pst" }) {
+				Directory.CreateDirectory (Path.GetDirectoryName (Path.Combine (root, input)));
+				File.Copy (box, Path.Combine (root, input));
+			}
+			string destination = Path.Combine (app.Home, "out");
+			Export (app, "Tab1AddFolder", root, "Thunderbird", destination);
+			Assert.Contains ("| 1 | 0 | 0 | 0 | Complete", Row (app, "a.sbd/x.pst"));
+			Assert.Contains ("| 0 | 0 | 0 | 0 | Failed", Row (app, "a/y.pst"));
+			Assert.Contains ("| 0 | 0 | 0 | 0 | Failed", Row (app, "n.pst.sbd/m.pst"));
+			Assert.Contains ("| 1 | 0 | 0 | 0 | Complete", Row (app, "z.pst"));
+			Assert.Contains ("Tab4FileCountStatusText field \"5/5\"", app.Output);
+			string inbox = Directory.GetFiles (destination, "Inbox", SearchOption.AllDirectories).Single (f => f.Contains ("/z.pst.sbd/"));
+			Assert.StartsWith ("From anna@example.com ", File.ReadAllText (inbox));
+		}
+
+		[Fact]
 		public void OlmIsAZipOfMessagesAndContacts ()
 		{
 			var app = new App ();
@@ -131,6 +167,23 @@ namespace MacMBoxExport.Tests
 			Assert.Equal (new [] { "Anna", "Bo" }, contactsXml.Root.Elements ("contact").Select (c => (string)c.Element ("OPFContactCopyFirstName")));
 			var message = System.Xml.Linq.XDocument.Load (zip.Entries.First (e => e.Name.StartsWith ("message_")).Open ());
 			Assert.NotEmpty ((string)message.Root.Element ("email").Element ("OPFMessageCopySubject"));
+		}
+
+		[Fact]
+		public void OlmTakesHiddenAndNonAsciiFoldersUnderANonAsciiDestination ()
+		{
+			var app = new App ();
+			string store = Container (app, new Dictionary<string, string> { ["Store/.Archive/1.eml"] = Plans, ["Store/Entwürfe/1.eml"] = Plans });
+			string destination = Path.Combine (app.Home, "Zoë");
+			Export (app, "Tab1AddFiles", store, "OLM", destination);
+			using var zip = ZipFile.OpenRead (App.Written (destination, ".olm").Single ());
+			var names = zip.Entries.Select (e => e.FullName).ToList ();
+			Assert.Contains ("Local/com.microsoft.__Messages/contacts/Store/.Archive/", names);
+			Assert.Contains ("Local/com.microsoft.__Messages/contacts/Store/Entw_rfe/message_00001.xml", names);
+			foreach (var entry in zip.Entries.Where (e => e.Name.StartsWith ("message_"))) {
+				var attachment = System.Xml.Linq.XDocument.Load (entry.Open ()).Descendants ("messageAttachment").Single ();
+				Assert.Equal ("Q&A \"v1\".txt", (string)attachment.Attribute ("OPFAttachmentName"));
+			}
 		}
 
 		[Fact]
