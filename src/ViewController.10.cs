@@ -215,10 +215,9 @@ namespace MacMBoxExport
                                     //Attachment's Size...
                                     string format = "E4";
                                     // The size is written in "E4" scientific notation. For
-                                    // example, 12345 bytes gives "1.2345E+004". The output also
-                                    // follows the current culture, so a comma can appear as the
-                                    // decimal mark.
-                                    string strAttachmentSize = length.ToString(format);
+                                    // example, 12345 bytes gives "1.2345E+004", with a dot as the
+                                    // decimal mark whatever the culture.
+                                    string strAttachmentSize = length.ToString(format, System.Globalization.CultureInfo.InvariantCulture);
 
                                     strAttachment = strAttachment + "OPFAttachmentContentFileSize=" + "\"" + strAttachmentSize + "\"" + " ";
 
@@ -358,7 +357,7 @@ namespace MacMBoxExport
 
                                 //Attachment's Size...
                                 string format = "E4";
-                                string strAttachmentSize = length.ToString(format);
+                                string strAttachmentSize = length.ToString(format, System.Globalization.CultureInfo.InvariantCulture);
 
                                 strAttachment = strAttachment + "OPFAttachmentContentFileSize=" + "\"" + strAttachmentSize + "\"" + " ";
 
@@ -456,9 +455,9 @@ namespace MacMBoxExport
 
                     if (mapiMessage.BodyType == BodyContentType.Html)
                     {
-                        // The HTML goes into CDATA unescaped. An HTML body that itself contains
-                        // "]]>" would end the section early.
-                        strBody = "<![CDATA[" + mapiMessage.BodyHtml + "]]>";
+                        // The HTML goes into CDATA unescaped; a "]]>" inside it is split over two
+                        // sections, so it cannot end the section early.
+                        strBody = "<![CDATA[" + mapiMessage.BodyHtml.Replace("]]>", "]]]]><![CDATA[>") + "]]>";
                     }
                     else
                     {

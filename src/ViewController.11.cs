@@ -132,7 +132,7 @@ namespace MacMBoxExport {
 				// names.
 				subDirectories = Directory.GetFileSystemEntries(strFolderPath, "*", SearchOption.AllDirectories);
 
-				FileStream fs = System.IO.File.Create(strOLMPath);
+				using FileStream fs = System.IO.File.Create(strOLMPath);
 				byte[] oldHeader = {80, 75, 3, 4, 45, 0, 0, 8, 0, 0 };
 
 				Int32 iCount = 0;
@@ -202,10 +202,9 @@ namespace MacMBoxExport {
 						fs.Write(typeAndFlagSection, 0, 8);
 						string newnamePath = strFilename;
 
-						// The name length is the count of .NET characters, written low byte first
-						// in two bytes. The renaming pass removes characters above 128 first, so
-						// in most cases this matches the UTF-8 byte count written below.
-						short byteSectionFileNameLen = (short) (newnamePath.Length);
+						// The name length is the count of UTF-8 bytes written below, low byte
+						// first in two bytes.
+						short byteSectionFileNameLen = (short) (Encoding.UTF8.GetByteCount(newnamePath));
 						byte byteFileNameSizeFirstByte = (byte)(byteSectionFileNameLen);
 						fs.WriteByte(byteFileNameSizeFirstByte);
 						byte byteFileNameSizeLastByte = (byte)(byteSectionFileNameLen >> 8);
@@ -329,7 +328,7 @@ namespace MacMBoxExport {
 						fs.Write(typeAndFlagSection, 0, 8);
 						string newnamePath = strFilename;
 
-						Int16 byteSectionFileNameLen = (Int16) (newnamePath.Length);
+						Int16 byteSectionFileNameLen = (Int16) (Encoding.UTF8.GetByteCount(newnamePath));
 						byte byteFileNameSizeFirstByte = (byte)(byteSectionFileNameLen);
 						fs.WriteByte(byteFileNameSizeFirstByte);
 						byte byteFileNameSizeLastByte = (byte)(byteSectionFileNameLen >> 8);

@@ -658,8 +658,9 @@ namespace MacMBoxExport
 
              DateTime dateTime = DateTime.Now;
              // Index 15 picks one of the current culture's standard date-time formats, so the
-             // shape of the folder name depends on the user's locale.
-             string dateTimeToString = dateTime.GetDateTimeFormats()[15].ToString();
+             // shape of the folder name depends on the user's locale; a slash in it becomes "-"
+             // so that it stays one folder.
+             string dateTimeToString = dateTime.GetDateTimeFormats()[15].ToString().Replace("/", "-");
 
              // Each export gets its own time-stamped subfolder under the chosen path.
              strDestFilePath = strDestFilePathTab3 + "/" + dateTimeToString;

@@ -51,6 +51,7 @@ namespace MacMBoxExport {
 				Tab3DefaultFolder.Hidden = true;
 				bSplitIcs.Hidden = true;
 				IcsSplitPopup.Hidden = true;
+				Tab3SingleVCF.Hidden = true;
 
 				// Types are matched by menu item title. A title not listed here falls into the
 				// final else branch, which enables PopupNameCon.

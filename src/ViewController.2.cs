@@ -70,7 +70,7 @@ namespace MacMBoxExport
                     // the current culture, so the text at dt[15] and dt[36] can differ between
                     // machines.
                     DateTime dtConv = DateTime.Now;
-                    string[] dt = dtConv.GetDateTimeFormats();
+                    string[] dt = dtConv.GetDateTimeFormats().Select(f => f.Replace("/", "-")).ToArray();
                     MboxrdStorageWriter storageWriter = null;
                     FileStream sourceStreamM = null;
                     // Without the per-file option, a single PST is created here and every input is
@@ -1314,9 +1314,8 @@ namespace MacMBoxExport
                         try
                         {
                             string filepath10 = strOsFile;
-                            PersonalStorage personal1 = null;
-
-                            personal1 = PersonalStorage.FromFile(filepath10, false);
+                            // The source is closed when this block ends.
+                            using PersonalStorage personal1 = PersonalStorage.FromFile(filepath10, false);
 
                             FolderInfo files_folderInfo = personal1.RootFolder;
                             folderInfo_WriteBkp = folderInfo;

@@ -178,9 +178,9 @@ namespace MacMBoxExport
 							{
 								folders = Constants.graphClientTar.Me.MailFolders.GetAsync((config =>{config.QueryParameters.Top = 25;})).Result;
 							}
-							catch (Exception)
+							catch (Exception er)
 							{
-								emesg = string.Format("{0} exception caught", new object[] { e });
+								emesg = string.Format("{0} exception caught", new object[] { er });
 								Log.WriteErrorLog(" " + emesg + " in VC.CFO.00111");
 							}
 						}
@@ -296,9 +296,9 @@ namespace MacMBoxExport
 							{
 								folders = Constants.graphClientTar.Me.MailFolders[folderID].ChildFolders.GetAsync((config =>{config.QueryParameters.Top = 25;})).Result;
 							}
-							catch (Exception)
+							catch (Exception er)
 							{
-								emesg = string.Format("{0} exception caught", new object[] { e });
+								emesg = string.Format("{0} exception caught", new object[] { er });
 								Log.WriteErrorLog(" " + emesg + " in VC.CFO.00111");
 								return null;
 							}

@@ -76,7 +76,7 @@ namespace MacMBoxExport
                     DateTime dateTime = DateTime.Now;
                     // Index 15 of this array is used below as the name of the root folder. The
                     // array's order and content depend on the current culture.
-                    string[] strDateFormat = dateTime.GetDateTimeFormats();
+                    string[] strDateFormat = dateTime.GetDateTimeFormats().Select(f => f.Replace("/", "-")).ToArray();
 
                     // Only export types 11 and 15 go on. Any other type resets the UI and returns
                     // without converting anything.
@@ -754,8 +754,9 @@ namespace MacMBoxExport
                 }
                 catch
                 {
-                    // If the body throws, only one placeholder is written, so the columns after it
-                    // shift left by up to two.
+                    // A body that cannot be read still takes its three columns.
+                    csvWriter.WriteField(" ");
+                    csvWriter.WriteField(" ");
                     csvWriter.WriteField(" ");
                 }
                 //From
@@ -828,7 +829,7 @@ namespace MacMBoxExport
                             // saving has characters that are not valid in file names replaced.
                             strAttachmentName += strAttachmentNameCur;
                             strAttachmentName += "; ";
-                            strAttachmentNameCur.Trim();
+                            strAttachmentNameCur = strAttachmentNameCur.Trim();
 
                             strAttachmentNameCur = strAttachmentNameCur.Replace(':', '_');
                             strAttachmentNameCur = strAttachmentNameCur.Replace('*', '_');

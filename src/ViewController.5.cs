@@ -1245,7 +1245,7 @@ namespace MacMBoxExport
 
                                                         if (msg.Subject.ToString().Length > 0)
                                                         {
-                                                            MessageTagImage += "<b>Subject : " + msg.Subject.ToString() + "</b><br />";
+                                                            MessageTagImage += "<b>Subject : " + msg.Subject.ToString().Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + "</b><br />";
 
                                                             string str6 = msg.Subject.ToString();
                                                             str6.Trim();
@@ -1832,7 +1832,7 @@ namespace MacMBoxExport
 
                                                     if (msg.Subject.ToString().Length > 0)
                                                     {
-                                                        MessageTagImage += "<b>Subject : " + msg.Subject.ToString() + "</b><br />";
+                                                        MessageTagImage += "<b>Subject : " + msg.Subject.ToString().Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + "</b><br />";
 
                                                         string str6 = msg.Subject.ToString();
                                                         str6.Trim();
@@ -1928,8 +1928,8 @@ namespace MacMBoxExport
                                                             writer.Flush();
 
                                                             ConverterProperties properties = new ConverterProperties();
-                                                            FileStream inputFileStream = new FileStream(fpath, FileMode.Open, FileAccess.Read);
-                                                            FileStream outputFileStream = new FileStream(tempFilePath, FileMode.CreateNew, FileAccess.Write);
+                                                            using FileStream inputFileStream = new FileStream(fpath, FileMode.Open, FileAccess.Read);
+                                                            using FileStream outputFileStream = new FileStream(tempFilePath, FileMode.CreateNew, FileAccess.Write);
 
                                                             // Call conversion method from HtmlConverter class
                                                             HtmlConverter.ConvertToPdf(MessageTagImage, outputFileStream, properties);                                                    
@@ -2208,7 +2208,8 @@ namespace MacMBoxExport
                                                     string conName = "";
                                                     if (con is not null)
                                                     {
-                                                        conName = con.NameInfo.DisplayName;
+                                                        // A slash in the name would make a folder level, so it becomes "_".
+                                                        conName = con.NameInfo.DisplayName.Replace("/", "_");
                                                         if (conName.Length <= 0)
                                                             conName = "Contact";
 
@@ -2488,12 +2489,12 @@ namespace MacMBoxExport
                                                             string desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                                                             desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR + "/" + folderPath;
                                                             if(desktopPath.Length>225)
-                                                                desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
 
                                                             if (!Directory.Exists(desktopPath))
                                                                 Directory.CreateDirectory(desktopPath);
 
-                                                            var from = msg.From.ToString();
+                                                            var from = msg.From.ToString().Replace("/", "_");
 
                                                             string strSub = msg.Subject;
                                                             strSub = strSub.Replace("/", "_");
@@ -2503,7 +2504,7 @@ namespace MacMBoxExport
 
                                                             if(tmpPath.Length>225)                                                
                                                             {
-                                                                desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
                                                                 tmpPath = desktopPath + "/" + strSub + ".eml";
                                                                 while (File.Exists(tmpPath))
                                                                 {
@@ -2589,12 +2590,12 @@ namespace MacMBoxExport
                                                             string desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                                                             desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR + "/" + folderPath;
                                                             if (desktopPath.Length > 225)
-                                                                desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
 
                                                             if (!Directory.Exists(desktopPath))
                                                                 Directory.CreateDirectory(desktopPath);
 
-                                                            var from = msg.From.ToString();
+                                                            var from = msg.From.ToString().Replace("/", "_");
 
                                                             string strSub = msg.Subject;
                                                             strSub = strSub.Replace("/", "_");
@@ -2660,12 +2661,12 @@ namespace MacMBoxExport
                                                             string desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                                                             desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR + "/" + folderPath;
                                                             if (desktopPath.Length > 225)
-                                                                desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
 
                                                             if (!Directory.Exists(desktopPath))
                                                                 Directory.CreateDirectory(desktopPath);
 
-                                                            var from = msg.From.ToString();
+                                                            var from = msg.From.ToString().Replace("/", "_");
 
                                                             string strSub = msg.Subject;
                                                             strSub = strSub.Replace("/", "_");
@@ -2675,7 +2676,7 @@ namespace MacMBoxExport
 
                                                             if (tmpPath.Length > 225)
                                                             {
-                                                                desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
                                                                 tmpPath = desktopPath + "/" + strSub + ".eml";
                                                                 while (File.Exists(tmpPath))
                                                                 {
@@ -2821,12 +2822,12 @@ namespace MacMBoxExport
                                                             string desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                                                             desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR + "/" + folderPath;
                                                             if (desktopPath.Length > 225)
-                                                                desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
 
                                                             if (!Directory.Exists(desktopPath))
                                                                 Directory.CreateDirectory(desktopPath);
 
-                                                            var from = msg.From.ToString();
+                                                            var from = msg.From.ToString().Replace("/", "_");
 
                                                             string strSub = msg.Subject;
                                                             strSub = strSub.Replace("/", "_");
@@ -2836,7 +2837,7 @@ namespace MacMBoxExport
 
                                                             if (tmpPath.Length > 225)
                                                             {
-                                                                desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
                                                                 tmpPath = desktopPath + "/" + strSub + ".eml";
                                                                 while (File.Exists(tmpPath))
                                                                 {
@@ -2983,12 +2984,12 @@ namespace MacMBoxExport
                                                             string desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                                                             desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR + "/" + folderPath;
                                                             if (desktopPath.Length > 225)
-                                                                desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
 
                                                             if (!Directory.Exists(desktopPath))
                                                                 Directory.CreateDirectory(desktopPath);
 
-                                                            var from = msg.From.ToString();
+                                                            var from = msg.From.ToString().Replace("/", "_");
 
                                                             string strSub = msg.Subject;
                                                             strSub = strSub.Replace("/", "_");
@@ -2998,7 +2999,7 @@ namespace MacMBoxExport
 
                                                             if (tmpPath.Length > 225)
                                                             {
-                                                                desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
                                                                 tmpPath = desktopPath + "/" + strSub + ".eml";
                                                                 while (File.Exists(tmpPath))
                                                                 {
@@ -3144,12 +3145,12 @@ namespace MacMBoxExport
                                                             string desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                                                             desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR + "/" + folderPath;
                                                             if (desktopPath.Length > 225)
-                                                                desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
 
                                                             if (!Directory.Exists(desktopPath))
                                                                 Directory.CreateDirectory(desktopPath);
 
-                                                            var from = msg.From.ToString();
+                                                            var from = msg.From.ToString().Replace("/", "_");
 
                                                             string strSub = msg.Subject;
                                                             strSub = strSub.Replace("/", "_");
@@ -3159,7 +3160,7 @@ namespace MacMBoxExport
 
                                                             if (tmpPath.Length > 225)
                                                             {
-                                                                desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
                                                                 tmpPath = desktopPath + "/" + strSub + ".eml";
                                                                 while (File.Exists(tmpPath))
                                                                 {
@@ -3269,13 +3270,15 @@ namespace MacMBoxExport
                                                             TotCalendarCountList[fileIndex] = iTotCalendarConverted;                                                    
                                                             Tab4ItemStatusUpdateStr = "Calendar-" + msg.Subject;
                                                         }
-                                                        catch
+                                                        catch (Exception ex)
                                                         {
+                                                            Log.WriteErrorLog(" " + string.Format("{0} exception caught", ex) + " in RFS.07608");
                                                         }                                                
                                                     }
                                                 }
-                                                catch
+                                                catch (Exception ex)
                                                 {
+                                                    Log.WriteErrorLog(" " + string.Format("{0} exception caught", ex) + " in RFS.07609");
                                                 }
                                                
                                             }
@@ -3634,7 +3637,7 @@ namespace MacMBoxExport
 
                                                     if (msg.Subject.ToString().Length > 0)
                                                     {
-                                                        MessageTagImage += "<b>Subject : " + msg.Subject.ToString() + "</b><br />";
+                                                        MessageTagImage += "<b>Subject : " + msg.Subject.ToString().Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + "</b><br />";
 
                                                         string str6 = msg.Subject.ToString();
                                                         str6.Trim();
@@ -3662,7 +3665,7 @@ namespace MacMBoxExport
                                                 try
                                                 {
                                                     string savepath = "";
-                                                    savepath = filePath1.Substring(0, (filePath1.Length - 5));
+                                                    savepath = filePath1.Substring(0, (filePath1.Length - 4));
                                                     int i = 1;
                                                     while (File.Exists(filePath1))
                                                     {
@@ -4053,7 +4056,7 @@ namespace MacMBoxExport
 
                                                     if (msg.Subject.ToString().Length > 0)
                                                     {
-                                                        MessageTagImage += "<b>Subject : " + msg.Subject.ToString() + "</b><br />";
+                                                        MessageTagImage += "<b>Subject : " + msg.Subject.ToString().Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + "</b><br />";
 
                                                         string str6 = msg.Subject.ToString();
                                                         str6.Trim();
@@ -4081,7 +4084,7 @@ namespace MacMBoxExport
                                                 try
                                                 {
                                                     string savepath = "";
-                                                    savepath = filePath1.Substring(0, (filePath1.Length - 5));
+                                                    savepath = filePath1.Substring(0, (filePath1.Length - 4));
                                                     int i = 1;
                                                     while (File.Exists(filePath1))
                                                     {
@@ -4208,7 +4211,12 @@ namespace MacMBoxExport
                     }
 
                     if (StopFlag == true)
+                    {
+                        // The folder's own mbox file is closed before leaving.
+                        stream?.Close();
+                        mboxrdStorageWriter?.Dispose();
                         return;
+                    }
 
                 }
                

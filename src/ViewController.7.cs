@@ -532,7 +532,7 @@ namespace MacMBoxExport
 									{
 									  {
 										  "@odata.mediaContentType",
-										  "@odata.mediaContentType"
+										  linkedResource.ContentType.MediaType
 									  },
 										{
 										  $"value",
@@ -629,7 +629,7 @@ namespace MacMBoxExport
 										{
 										  {
 											  "@odata.mediaContentType",
-											  "@odata.mediaContentType"
+											  linkedResource.ContentType.MediaType
 										  },
 											{
 											  $"value",

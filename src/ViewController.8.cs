@@ -612,7 +612,7 @@ namespace MacMBoxExport
 
                                 AdditionalData = new Dictionary<string, object>()
                                 {
-                                    {"@odata.mediaContentType" , "@odata.mediaContentType"},
+                                    {"@odata.mediaContentType" , linkedResource.ContentType.MediaType.ToString()},
                                     {"value", linkedResource.ContentType.MediaType.ToString() },
                                 },
                             };
@@ -724,7 +724,7 @@ namespace MacMBoxExport
 
                                     AdditionalData = new Dictionary<string, object>()
                                 {
-                                    {"@odata.mediaContentType" , "@odata.mediaContentType"},
+                                    {"@odata.mediaContentType" , linkedResource.ContentType.MediaType.ToString()},
                                     {"value", linkedResource.ContentType.MediaType.ToString() },
                                 },
                                 };
@@ -811,7 +811,7 @@ namespace MacMBoxExport
 
             try
             {
-                // Only the first page of the response is searched, and no paging is followed.
+                // Every page of the response is searched, following its next link below.
                 cfResponse1 = await Constants.graphClientTar.Me.ContactFolders.GetAsync();
             } catch (Exception e1)
             {
@@ -853,7 +853,7 @@ namespace MacMBoxExport
             }
 
             try {
-                if (cfResponse1 != null)
+                while (cfResponse1 != null)
                 {
                     foreach (var cFolder in cfResponse1.Value)
                     {
@@ -865,6 +865,11 @@ namespace MacMBoxExport
                             return cFolder.Id;
                         }
                     }
+                    if (string.IsNullOrEmpty(cfResponse1.OdataNextLink))
+                    {
+                        break;
+                    }
+                    cfResponse1 = await Constants.graphClientTar.Me.ContactFolders.WithUrl(cfResponse1.OdataNextLink).GetAsync();
                 }
             } catch (Exception e3)
             {

@@ -955,12 +955,13 @@ namespace MacMBoxExport
                         {
                             try
                             {
-                                // An error on this second attempt is not logged. The result stays
+                                // An error on this second attempt is logged. The result stays
                                 // null, and so null is returned.
                                 result = await Constants.graphClientTar.Me.Contacts.PostAsync(requestBody);
                             }
-                            catch
+                            catch (System.Exception e2)
                             {
+                                Log.WriteErrorLog(" " + string.Format("{0} exception caught", e2) + " in VC.CSC.002");
                             }
                         }
                     }  
@@ -995,12 +996,13 @@ namespace MacMBoxExport
                         {
                             try
                             {
-                                // An error here leaves the result null without logging, as in the
+                                // An error here is logged and leaves the result null, as in the
                                 // root branch.
                                 result = await Constants.graphClientTar.Me.ContactFolders[folderID].Contacts.PostAsync(requestBody);
                             }
-                            catch
+                            catch (System.Exception e2)
                             {
+                                Log.WriteErrorLog(" " + string.Format("{0} exception caught", e2) + " in VC.CSC.002");
                             }
                         }
                     }  

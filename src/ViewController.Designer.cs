@@ -137,7 +137,8 @@ namespace MacMBoxExport {
 
 			}
 
-			return null;
+			// The event was created even when its organizer could not be patched.
+			return IEP1;
 
 		}
 
@@ -147,8 +148,8 @@ namespace MacMBoxExport {
 
 			Microsoft.Graph.Models.Recipient recOrg = new Microsoft.Graph.Models.Recipient {
 			EmailAddress = new EmailAddress {
-				Address = meaOrg.EmailAddress,
-				Name = meaOrg.DisplayName
+				Address = meaOrg?.EmailAddress,
+				Name = meaOrg?.DisplayName
 			}
 			};
 
@@ -539,7 +540,7 @@ namespace MacMBoxExport {
 
 					if (stringActualValue.Length > 0) {
 
-						stringActualValue = stringActualValue.Replace("&", "&amp;");
+						stringActualValue = System.Security.SecurityElement.Escape(stringActualValue);
 
 						string stringOPENTAG = string.Empty;
 						string stringCLOSETAG = string.Empty;
@@ -573,7 +574,7 @@ namespace MacMBoxExport {
 					String stringActualValue = mapiMessage.ProfessionalInfo.CompanyName;
 
 					if (stringActualValue.Length > 0) {
-						stringActualValue = stringActualValue.Replace("&", "&amp;");
+						stringActualValue = System.Security.SecurityElement.Escape(stringActualValue);
 
 						string stringOPENTAG = string.Empty;
 						string stringCLOSETAG = string.Empty;
@@ -607,7 +608,7 @@ namespace MacMBoxExport {
 					String stringActualValue = mapiMessage.PhysicalAddresses.WorkAddress.Country;
 
 					if (stringActualValue.Length > 0) {
-						stringActualValue = stringActualValue.Replace("&", "&amp;");
+						stringActualValue = System.Security.SecurityElement.Escape(stringActualValue);
 
 						string stringOPENTAG = string.Empty;
 						string stringCLOSETAG = string.Empty;
@@ -641,7 +642,7 @@ namespace MacMBoxExport {
 					String stringActualValue = mapiMessage.ElectronicAddresses.BusinessFax.FaxNumber;
 
 					if (stringActualValue.Length > 0) {
-						stringActualValue = stringActualValue.Replace("&", "&amp;");
+						stringActualValue = System.Security.SecurityElement.Escape(stringActualValue);
 
 						string stringOPENTAG = string.Empty;
 						string stringCLOSETAG = string.Empty;
@@ -674,7 +675,7 @@ namespace MacMBoxExport {
 					String stringActualValue = mapiMessage.ProfessionalInfo.DepartmentName;
 
 					if (stringActualValue.Length > 0) {
-						stringActualValue = stringActualValue.Replace("&", "&amp;");
+						stringActualValue = System.Security.SecurityElement.Escape(stringActualValue);
 
 						string stringOPENTAG = string.Empty;
 						string stringCLOSETAG = string.Empty;
@@ -707,7 +708,7 @@ namespace MacMBoxExport {
 					String stringActualValue = mapiMessage.Telephones.BusinessTelephoneNumber;
 
 					if (stringActualValue.Length > 0) {
-						stringActualValue = stringActualValue.Replace("&", "&amp;");
+						stringActualValue = System.Security.SecurityElement.Escape(stringActualValue);
 
 						string stringOPENTAG = string.Empty;
 						string stringCLOSETAG = string.Empty;
@@ -739,7 +740,7 @@ namespace MacMBoxExport {
 					String stringActualValue = mapiMessage.PhysicalAddresses.WorkAddress.StateOrProvince;
 
 					if (stringActualValue.Length > 0) {
-						stringActualValue = stringActualValue.Replace("&", "&amp;");
+						stringActualValue = System.Security.SecurityElement.Escape(stringActualValue);
 
 						string stringOPENTAG = string.Empty;
 						string stringCLOSETAG = string.Empty;
@@ -771,7 +772,7 @@ namespace MacMBoxExport {
 					String stringActualValue = mapiMessage.PhysicalAddresses.WorkAddress.Street;
 
 					if (stringActualValue.Length > 0) {
-						stringActualValue = stringActualValue.Replace("&", "&amp;");
+						stringActualValue = System.Security.SecurityElement.Escape(stringActualValue);
 
 						string stringOPENTAG = string.Empty;
 						string stringCLOSETAG = string.Empty;
@@ -804,7 +805,7 @@ namespace MacMBoxExport {
 					String stringActualValue = mapiMessage.ProfessionalInfo.Title;
 
 					if (stringActualValue.Length > 0) {
-						stringActualValue = stringActualValue.Replace("&", "&amp;");
+						stringActualValue = System.Security.SecurityElement.Escape(stringActualValue);
 
 						string stringOPENTAG = string.Empty;
 						string stringCLOSETAG = string.Empty;
@@ -837,7 +838,7 @@ namespace MacMBoxExport {
 					String stringActualValue = mapiMessage.ElectronicAddresses.Email1.EmailAddress;
 
 					if (stringActualValue.Length > 0) {
-						stringActualValue = stringActualValue.Replace("&", "&amp;");
+						stringActualValue = System.Security.SecurityElement.Escape(stringActualValue);
 
 						string stringOPENTAG = string.Empty;
 						string stringCLOSETAG = string.Empty;
@@ -876,7 +877,7 @@ namespace MacMBoxExport {
 					String stringActualValue = mapiMessage.NameInfo.GivenName;
 
 					if (stringActualValue.Length > 0) {
-						stringActualValue = stringActualValue.Replace("&", "&amp;");
+						stringActualValue = System.Security.SecurityElement.Escape(stringActualValue);
 
 						string stringOPENTAG = string.Empty;
 						string stringCLOSETAG = string.Empty;
@@ -909,7 +910,7 @@ namespace MacMBoxExport {
 					String stringActualValue = mapiMessage.ElectronicAddresses.HomeFax.FaxNumber;
 
 					if (stringActualValue.Length > 0) {
-						stringActualValue = stringActualValue.Replace("&", "&amp;");
+						stringActualValue = System.Security.SecurityElement.Escape(stringActualValue);
 
 						string stringOPENTAG = string.Empty;
 						string stringCLOSETAG = string.Empty;
@@ -942,7 +943,7 @@ namespace MacMBoxExport {
 					String stringActualValue = mapiMessage.Telephones.HomeTelephoneNumber;
 
 					if (stringActualValue.Length > 0) {
-						stringActualValue = stringActualValue.Replace("&", "&amp;");
+						stringActualValue = System.Security.SecurityElement.Escape(stringActualValue);
 
 						string stringOPENTAG = string.Empty;
 						string stringCLOSETAG = string.Empty;
@@ -975,7 +976,7 @@ namespace MacMBoxExport {
 					String stringActualValue = mapiMessage.NameInfo.Surname;
 
 					if (stringActualValue.Length > 0) {
-						stringActualValue = stringActualValue.Replace("&", "&amp;");
+						stringActualValue = System.Security.SecurityElement.Escape(stringActualValue);
 
 						string stringOPENTAG = string.Empty;
 						string stringCLOSETAG = string.Empty;
