@@ -12,7 +12,8 @@ namespace MacMBoxExport
 	{
 		static readonly object sync = new object ();
 
-		static string Folder => Environment.GetFolderPath (Environment.SpecialFolder.Desktop, Environment.SpecialFolderOption.Create) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+		/// <summary>Desktop/TalsaTix/PSTConverter, also where the mails that could not be uploaded are saved.</summary>
+		internal static string Folder => Environment.GetFolderPath (Environment.SpecialFolder.Desktop, Environment.SpecialFolderOption.Create) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
 
 		public static void WriteLog (string text) => Append ("SavingLog.txt", text);
 

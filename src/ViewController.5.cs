@@ -2489,7 +2489,7 @@ namespace MacMBoxExport
                                                             string desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                                                             desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR + "/" + folderPath;
                                                             if(desktopPath.Length>225)
-                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = Log.Folder;
 
                                                             if (!Directory.Exists(desktopPath))
                                                                 Directory.CreateDirectory(desktopPath);
@@ -2504,7 +2504,7 @@ namespace MacMBoxExport
 
                                                             if(tmpPath.Length>225)                                                
                                                             {
-                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = Log.Folder;
                                                                 tmpPath = desktopPath + "/" + strSub + ".eml";
                                                                 while (File.Exists(tmpPath))
                                                                 {
@@ -2590,7 +2590,7 @@ namespace MacMBoxExport
                                                             string desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                                                             desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR + "/" + folderPath;
                                                             if (desktopPath.Length > 225)
-                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = Log.Folder;
 
                                                             if (!Directory.Exists(desktopPath))
                                                                 Directory.CreateDirectory(desktopPath);
@@ -2661,7 +2661,7 @@ namespace MacMBoxExport
                                                             string desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                                                             desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR + "/" + folderPath;
                                                             if (desktopPath.Length > 225)
-                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = Log.Folder;
 
                                                             if (!Directory.Exists(desktopPath))
                                                                 Directory.CreateDirectory(desktopPath);
@@ -2676,7 +2676,7 @@ namespace MacMBoxExport
 
                                                             if (tmpPath.Length > 225)
                                                             {
-                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = Log.Folder;
                                                                 tmpPath = desktopPath + "/" + strSub + ".eml";
                                                                 while (File.Exists(tmpPath))
                                                                 {
@@ -2822,7 +2822,7 @@ namespace MacMBoxExport
                                                             string desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                                                             desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR + "/" + folderPath;
                                                             if (desktopPath.Length > 225)
-                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = Log.Folder;
 
                                                             if (!Directory.Exists(desktopPath))
                                                                 Directory.CreateDirectory(desktopPath);
@@ -2837,7 +2837,7 @@ namespace MacMBoxExport
 
                                                             if (tmpPath.Length > 225)
                                                             {
-                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = Log.Folder;
                                                                 tmpPath = desktopPath + "/" + strSub + ".eml";
                                                                 while (File.Exists(tmpPath))
                                                                 {
@@ -2984,7 +2984,7 @@ namespace MacMBoxExport
                                                             string desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                                                             desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR + "/" + folderPath;
                                                             if (desktopPath.Length > 225)
-                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = Log.Folder;
 
                                                             if (!Directory.Exists(desktopPath))
                                                                 Directory.CreateDirectory(desktopPath);
@@ -2999,7 +2999,7 @@ namespace MacMBoxExport
 
                                                             if (tmpPath.Length > 225)
                                                             {
-                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = Log.Folder;
                                                                 tmpPath = desktopPath + "/" + strSub + ".eml";
                                                                 while (File.Exists(tmpPath))
                                                                 {
@@ -3145,7 +3145,7 @@ namespace MacMBoxExport
                                                             string desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                                                             desktopPath += "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR + "/" + folderPath;
                                                             if (desktopPath.Length > 225)
-                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = Log.Folder;
 
                                                             if (!Directory.Exists(desktopPath))
                                                                 Directory.CreateDirectory(desktopPath);
@@ -3160,7 +3160,7 @@ namespace MacMBoxExport
 
                                                             if (tmpPath.Length > 225)
                                                             {
-                                                                desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+                                                                desktopPath = Log.Folder;
                                                                 tmpPath = desktopPath + "/" + strSub + ".eml";
                                                                 while (File.Exists(tmpPath))
                                                                 {
