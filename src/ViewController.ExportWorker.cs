@@ -76,7 +76,7 @@ namespace MacMBoxExport
                     // Without the per-file option, a single PST is created here and every input is
                     // written into its own folder inside it. With the option, a new PST is created
                     // per input further down.
-                    if (iExportType == (int)Constants.PST && !bSelectedChcekBox1Val)
+                    if (iExportType == Constants.PST && !bSelectedChcekBox1Val)
                     {
                         // If the name is taken, a counter is appended: "<stamp>_TalsaTix.pst", then
                         // "<stamp>_TalsaTix_1.pst", "<stamp>_TalsaTix_2.pst".
@@ -109,7 +109,7 @@ namespace MacMBoxExport
                             return;
                         }
                     }
-                    if (iExportType == (int)Constants.IMAP)
+                    if (iExportType == Constants.IMAP)
                     {
                         try
                         {
@@ -163,7 +163,7 @@ namespace MacMBoxExport
                                         // iIMAPLoginType tells all later code which client to use:
                                         // imapClient for IMAPLOGINTYPE, imapClientMK for
                                         // IMAPLOGINTYPEMK.
-                                        iIMAPLoginType = (int)Constants.IMAPLOGINTYPE;
+                                        iIMAPLoginType = Constants.IMAPLOGINTYPE;
                                     }
                                     catch (Exception ex) //To Handle unexpected fail
                                     {
@@ -190,7 +190,7 @@ namespace MacMBoxExport
 
                                         return;
                                     }
-                                    iIMAPLoginType = (int)Constants.IMAPLOGINTYPEMK;
+                                    iIMAPLoginType = Constants.IMAPLOGINTYPEMK;
                                 }
                             }
                         }
@@ -222,7 +222,7 @@ namespace MacMBoxExport
                             return;
                         }
                     }
-                    if (iExportType == (int)Constants.GMAIL)
+                    if (iExportType == Constants.GMAIL)
                     {
                         try
                         {
@@ -300,7 +300,7 @@ namespace MacMBoxExport
                             return;
                         }
                     }
-                    if (iExportType == (int)Constants.YAHOO)
+                    if (iExportType == Constants.YAHOO)
                     {
                         try
                         {
@@ -376,7 +376,7 @@ namespace MacMBoxExport
                         }
                     }
 
-                    if (iExportType == (int)Constants.MBOX)
+                    if (iExportType == Constants.MBOX)
                     {
                         // FindThunderbirdPath signals failure with the text "Not Found". The
                         // chosen destination folder is then used as the mbox base instead.
@@ -537,7 +537,7 @@ namespace MacMBoxExport
 
                         if (iOstFile == 1)
                         {
-                            if (iExportType == (int)Constants.MBOX)
+                            if (iExportType == Constants.MBOX)
                             {
                                 string sourcefilePath = "";
                                 string destFilePath = "";
@@ -647,7 +647,7 @@ namespace MacMBoxExport
                                     continue;
                                 }
                             }
-                            if (iExportType == (int)Constants.IMAP)
+                            if (iExportType == Constants.IMAP)
                             {
                                 string destFilePath = inputListFinRoot[inputOSTFilesListCounter];
                                 int indexX = strOsFile.IndexOf(destFilePath, StringComparison.CurrentCultureIgnoreCase);
@@ -668,13 +668,13 @@ namespace MacMBoxExport
                                 }
                                 try
                                 {
-                                    if (iIMAPLoginType == (int)Constants.IMAPLOGINTYPE)
+                                    if (iIMAPLoginType == Constants.IMAPLOGINTYPE)
                                     {
 
                                         strDelimeter = imapClient.Delimiter;
                                     }
 
-                                    if (iIMAPLoginType == (int)Constants.IMAPLOGINTYPEMK)
+                                    if (iIMAPLoginType == Constants.IMAPLOGINTYPEMK)
                                     {
 
                                         // MailKit gives the separator as a char, so it is turned
@@ -699,14 +699,14 @@ namespace MacMBoxExport
                                         strIMAPFolderRoot = strFolderPath1;
                                     }
 
-                                    if (iIMAPLoginType == (int)Constants.IMAPLOGINTYPE)
+                                    if (iIMAPLoginType == Constants.IMAPLOGINTYPE)
                                     {
                                         if (CreateIMAPFolder(ref strFolderPath1, imapClient) == 1)
                                         {
                                             CreateIMAPFolder(ref strFolderPath1, imapClient);
                                         }
                                     }
-                                    if (iIMAPLoginType == (int)Constants.IMAPLOGINTYPEMK)
+                                    if (iIMAPLoginType == Constants.IMAPLOGINTYPEMK)
                                     {
                                         // The MailKit path always restarts from the root name
                                         // "TalsaTix_<stamp>". Neither the relative path nor the
@@ -730,7 +730,7 @@ namespace MacMBoxExport
                                     goto XX;
                                 }
                             }
-                            if (iExportType == (int)Constants.GMAIL)
+                            if (iExportType == Constants.GMAIL)
                             {
                                 if (!bDefaultFolder)
                                 {
@@ -783,7 +783,7 @@ namespace MacMBoxExport
                             }
                             else
                             {
-                                if (iExportType == (int)Constants.OFFICE365)
+                                if (iExportType == Constants.OFFICE365)
                                 {
                                     string destFilePath = inputListFinRoot[inputOSTFilesListCounter];
                                     int indexX = strOsFile.IndexOf(destFilePath, StringComparison.CurrentCultureIgnoreCase);
@@ -820,7 +820,7 @@ namespace MacMBoxExport
                                         goto XX;
                                     }
                                 }
-                                if (iExportType == (int)Constants.YAHOO)
+                                if (iExportType == Constants.YAHOO)
                                 {
                                     string destFilePath = inputListFinRoot[inputOSTFilesListCounter];
                                     int indexX = strOsFile.IndexOf(destFilePath, StringComparison.CurrentCultureIgnoreCase);
@@ -857,7 +857,7 @@ namespace MacMBoxExport
                                         goto XX;
                                     }
                                 }
-                                if (iExportType == (int)Constants.AOL)
+                                if (iExportType == Constants.AOL)
                                 {
                                     string destFilePath = inputListFinRoot[inputOSTFilesListCounter];
                                     int indexX = strOsFile.IndexOf(destFilePath, StringComparison.CurrentCultureIgnoreCase);
@@ -913,7 +913,7 @@ namespace MacMBoxExport
                                         // folder level, so each input gets its own PST folder,
                                         // "sub/a.mbox". Other formats mirror only the directory
                                         // "sub" on disk under the destination.
-                                        if (iExportType == (int)Constants.PST && !bSelectedChcekBox1Val)
+                                        if (iExportType == Constants.PST && !bSelectedChcekBox1Val)
                                         {
                                             strSubFolderPath = strSubFolderPath + "/" + fileInfoName;
                                         }
@@ -934,7 +934,7 @@ namespace MacMBoxExport
                                 }
                             }
                         }
-                        else if (iExportType == (int)Constants.MBOX)
+                        else if (iExportType == Constants.MBOX)
                         {
                             string strFolderPath1temp = "";
                             string fileInfo1Name = fileInfo.Name;
@@ -961,7 +961,7 @@ namespace MacMBoxExport
                         }
                         else
                         {
-                            if (iExportType == (int)Constants.IMAP)
+                            if (iExportType == Constants.IMAP)
                             {
                                 strSubFolderPath = fileInfoName;
                                 string strFolderPath = dt[15];
@@ -975,12 +975,12 @@ namespace MacMBoxExport
                                 }
                                 try
                                 {
-                                    if (iIMAPLoginType == (int)Constants.IMAPLOGINTYPE)
+                                    if (iIMAPLoginType == Constants.IMAPLOGINTYPE)
                                     {
                                         strDelimeter = imapClient.Delimiter;
                                     }
 
-                                    if (iIMAPLoginType == (int)Constants.IMAPLOGINTYPEMK)
+                                    if (iIMAPLoginType == Constants.IMAPLOGINTYPEMK)
                                     {
                                         char strDelimiter = ((MailKit.MailStore)imapClientMK).GetFolder(((MailKit.MailStore)imapClientMK).PersonalNamespaces[0]).DirectorySeparator;
                                         strDelimeter = strDelimiter + "";
@@ -1028,7 +1028,7 @@ namespace MacMBoxExport
                                         // "MU1" exist, "MU2" is created. Probing stops after about
                                         // a thousand names, and the last name tried is created
                                         // even if it exists.
-                                        if (iIMAPLoginType == (int)Constants.IMAPLOGINTYPE && CreateIMAPFolder(ref strFolderPath1, imapClient) == 1 && imapClient.Delimiter == Constants.SEPARATORDOT_STR)
+                                        if (iIMAPLoginType == Constants.IMAPLOGINTYPE && CreateIMAPFolder(ref strFolderPath1, imapClient) == 1 && imapClient.Delimiter == Constants.SEPARATORDOT_STR)
                                         {
                                             strFolderPath1 = "MU";
                                             int count = 1;
@@ -1046,7 +1046,7 @@ namespace MacMBoxExport
                                             }
                                             CreateIMAPFolder(ref strFolderPath1, imapClient);
                                         }
-                                        if (iIMAPLoginType == (int)Constants.IMAPLOGINTYPEMK && CreateMKIMAPFolder(ref strFolderPath1, imapClientMK) == 1 && imapClient.Delimiter == Constants.SEPARATORDOT_STR)
+                                        if (iIMAPLoginType == Constants.IMAPLOGINTYPEMK && CreateMKIMAPFolder(ref strFolderPath1, imapClientMK) == 1 && imapClient.Delimiter == Constants.SEPARATORDOT_STR)
                                         {
                                             strFolderPath1 = "MU";
                                             int count = 1;
@@ -1079,7 +1079,7 @@ namespace MacMBoxExport
                                 }
                             }
 
-                            if (iExportType == (int)Constants.GMAIL)
+                            if (iExportType == Constants.GMAIL)
                             {
                                 if (!bDefaultFolder)
                                 {
@@ -1123,7 +1123,7 @@ namespace MacMBoxExport
                                 }
                                 strFolderPath1 = "";
                             }
-                            else if (iExportType == (int)Constants.YAHOO)
+                            else if (iExportType == Constants.YAHOO)
                             {
                                 if (!bDefaultFolder)
                                 {
@@ -1174,7 +1174,7 @@ namespace MacMBoxExport
                     // All branches that prepare a destination continue from here. The PST and
                     // local-folder steps below run only for their own export types.
                     XX:;
-                        if (iExportType == (int)Constants.PST)
+                        if (iExportType == Constants.PST)
                         {
                             try
                             {
@@ -1251,9 +1251,9 @@ namespace MacMBoxExport
 
                         // This covers local file outputs other than PST and mbox. OLM builds its
                         // own folder layout and jumps straight to the conversion.
-                        if ((iExportType != (int)Constants.IMAP) && (iExportType != (int)Constants.GMAIL) && (iExportType != (int)Constants.OFFICE365) && (iExportType != (int)Constants.YAHOO) && (iExportType != (int)Constants.AOL) && (iExportType != (int)Constants.MBOX))
+                        if ((iExportType != Constants.IMAP) && (iExportType != Constants.GMAIL) && (iExportType != Constants.OFFICE365) && (iExportType != Constants.YAHOO) && (iExportType != Constants.AOL) && (iExportType != Constants.MBOX))
                         {
-                            if (iExportType == (int)Constants.OLM)
+                            if (iExportType == Constants.OLM)
                             {
                                 try
                                 {
@@ -1340,7 +1340,7 @@ namespace MacMBoxExport
                             ReadFolderStructure(iExportType, files_folderInfo, personalStorage, folderInfo, strFolderPath1, "", "", inputListFinTemp, personal1, inputOSTFilesListCounter, iOstFile, ref storageWriter);
                             try
                             {
-                                if (iExportType == (int)Constants.ICS)
+                                if (iExportType == Constants.ICS)
                                 {
                                     // For ICS output, the calendar file written by the read is
                                     // closed with "END:VCALENDAR" once per input. Clearing
@@ -1400,7 +1400,7 @@ namespace MacMBoxExport
                         Log.WriteLog("Total Contacts Converted : " + TotContactCountList[iFileCount].ToString() + "/" + iTotContactInSourceFile.ToString());
                         Log.WriteLog("Total Calendar entries Converted : " + TotCalendarCountList[iFileCount].ToString() + "/" + iTotCalendarInSourceFile.ToString());
                         Log.WriteLog("\n");
-                        if (iExportType == (int)Constants.GMAIL || iExportType == (int)Constants.OFFICE365 || iExportType == (int)Constants.YAHOO || iExportType == (int)Constants.AOL || iExportType == (int)Constants.IMAP)
+                        if (iExportType == Constants.GMAIL || iExportType == Constants.OFFICE365 || iExportType == Constants.YAHOO || iExportType == Constants.AOL || iExportType == Constants.IMAP)
                         {
                             Log.WriteLog("Destination Path :" + IMAPEmail + Constants.SEPARATORFORWARDSLASH_STR + strFolderPath1);
                         }
@@ -1461,7 +1461,7 @@ namespace MacMBoxExport
                             Log.WriteErrorLog(" " + exMsg + " in VC.Thread0601");
                         }
                     }
-                    if (iExportType == (int)Constants.OLM)
+                    if (iExportType == Constants.OLM)
                     {
                         try
                         {
@@ -1522,7 +1522,7 @@ namespace MacMBoxExport
                     }
                     // All IMAP-type exports write through imapClient, so it is disposed once here,
                     // after the last upload.
-                    if ((iExportType == (int)Constants.IMAP) || (iExportType == (int)Constants.GMAIL) || (iExportType == (int)Constants.OFFICE365) || (iExportType == (int)Constants.YAHOO) || (iExportType == (int)Constants.AOL))
+                    if ((iExportType == Constants.IMAP) || (iExportType == Constants.GMAIL) || (iExportType == Constants.OFFICE365) || (iExportType == Constants.YAHOO) || (iExportType == Constants.AOL))
                     {
                         imapClient.Dispose();
                     }

@@ -590,7 +590,7 @@ namespace MacMBoxExport {
 					iIMAPPort = int.Parse(IMAPPort);
 
 					try {
-						if (iExportType == 10) {
+						if (iExportType == Constants.GMAIL) {
 							iIMAPPort = 993;
 							IMAPHost = Constants.GMAIL_HOST;
 						}
@@ -599,12 +599,12 @@ namespace MacMBoxExport {
 							IMAPHost = Constants.OUTLOOK_HOST;
 						}
 
-						if (iExportType == 12) {
+						if (iExportType == Constants.YAHOO) {
 							iIMAPPort = 993;
 							IMAPHost = Constants.YAHOO_HOST;
 						}
 
-						if (iExportType == 15) {
+						if (iExportType == Constants.OFFICE365) {
 							iIMAPPort = 993;
 							IMAPHost = Constants.OUTLOOK_HOST;
 						}

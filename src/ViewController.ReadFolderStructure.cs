@@ -44,11 +44,11 @@ namespace MacMBoxExport
         {
             try
             {
-                if (folderInfo.ContainerClass == "IPF.Contact" && (iSavingType != 8 && iSavingType != 7 && iSavingType != 0 && iSavingType != 19))
+                if (folderInfo.ContainerClass == "IPF.Contact" && (iSavingType != 8 && iSavingType != 7 && iSavingType != Constants.PST && iSavingType != Constants.OLM))
                 {
                     return;
                 }
-                if (folderInfo.ContainerClass == "IPF.Appointment" && (iSavingType != 9 &&  iSavingType != 7 && iSavingType != 0 && iSavingType != 19))
+                if (folderInfo.ContainerClass == "IPF.Appointment" && (iSavingType != Constants.ICS &&  iSavingType != 7 && iSavingType != Constants.PST && iSavingType != Constants.OLM))
                 {
                     return;
                 }
@@ -166,7 +166,7 @@ namespace MacMBoxExport
                     isShown = true;
                 }
 
-                if (iSavingType == 0) // Outlook
+                if (iSavingType == Constants.PST) // Outlook
                 {
                    
                     if (isShown is true)
@@ -243,7 +243,7 @@ namespace MacMBoxExport
                     try
                     {
                         string filename = FolderName;
-                        if (iSavingType == 19)
+                        if (iSavingType == Constants.OLM)
                         {
                             int ind1 = -1, ind2 = -1;
                             int index1 = filename.IndexOf("Início de Pastas Particulares", StringComparison.CurrentCulture);
@@ -254,7 +254,7 @@ namespace MacMBoxExport
                         }
                         else
                         {
-                            if (strDelimeter == "." && iSavingType == 16)
+                            if (strDelimeter == "." && iSavingType == Constants.IMAP)
                                 filename = filename.Replace(".", "-");
                             folderPath += '/' + filename;
 
@@ -265,9 +265,9 @@ namespace MacMBoxExport
 
                         if (isShown is true)
                         {
-                            if (iSavingType == 16)
+                            if (iSavingType == Constants.IMAP)
                             {
-                                if (iIMAPLoginType == 1)
+                                if (iIMAPLoginType == Constants.IMAPLOGINTYPE)
                                 {
                                     if (bDefaultFolder is false)
                                     {
@@ -300,7 +300,7 @@ namespace MacMBoxExport
                                         CreateIMAPFolder(ref folderPath, imapClient);
                                     }
                                 }
-                                if (iIMAPLoginType == 2)
+                                if (iIMAPLoginType == Constants.IMAPLOGINTYPEMK)
                                 {
                                     if (bDefaultFolder is false)
                                     {
@@ -335,7 +335,7 @@ namespace MacMBoxExport
                                     }
                                 }
                             }
-                            else if (iSavingType == 10)
+                            else if (iSavingType == Constants.GMAIL)
                             {
                                 int intm = -1;
                                 if (bDefaultFolder is false)
@@ -362,7 +362,7 @@ namespace MacMBoxExport
                                         imapClient.CreateFolder(folderPath);
                                 }
                             }
-                            else if (iSavingType == 12)
+                            else if (iSavingType == Constants.YAHOO)
                             {
                                 int intm = -1;
                                 if (bDefaultFolder is false)
@@ -393,7 +393,7 @@ namespace MacMBoxExport
                                     }
                                 }
                             }
-                            else if (iSavingType == 14)
+                            else if (iSavingType == Constants.MBOX)
                             {
                                 try
                                 {
@@ -433,7 +433,7 @@ namespace MacMBoxExport
                                 }
                              
                             }
-                            else if (iSavingType == 19)
+                            else if (iSavingType == Constants.OLM)
                             {
                                  if (folderInfo.ContainerClass == "IPF.Appointment")
                                 {
@@ -709,7 +709,7 @@ namespace MacMBoxExport
 
                                     if (flag)
                                     {
-                                        if (iSavingType == 0) // Outlook
+                                        if (iSavingType == Constants.PST) // Outlook
                                         {
                                             try
                                             {
@@ -2063,7 +2063,7 @@ namespace MacMBoxExport
                                             }
                                         }
 
-                                        else if (iSavingType == 9) // Save As ICS
+                                        else if (iSavingType == Constants.ICS) // Save As ICS
                                         {
                                             string addr = string.Empty;
 
@@ -2368,7 +2368,7 @@ namespace MacMBoxExport
                                             }
                                         }
 
-                                        else if (iSavingType == 16)
+                                        else if (iSavingType == Constants.IMAP)
                                         {
                                             try
                                             {
@@ -2407,7 +2407,7 @@ namespace MacMBoxExport
                                                             {
                                                                 if (strDelimeter == ".")
                                                                 {
-                                                                    if (iIMAPLoginType == 2)
+                                                                    if (iIMAPLoginType == Constants.IMAPLOGINTYPEMK)
                                                                     {
                                                                         if (isFolderMKExist)
                                                                         {
@@ -2435,7 +2435,7 @@ namespace MacMBoxExport
                                                                         }
                                                                     }
 
-                                                                    if (iIMAPLoginType == 1)
+                                                                    if (iIMAPLoginType == Constants.IMAPLOGINTYPE)
                                                                     {
                                                                         if (!imapClient.ExistFolder(folderPath))
                                                                             imapClient.CreateFolder(folderPath);
@@ -2444,7 +2444,7 @@ namespace MacMBoxExport
                                                                 }
                                                                 else 
                                                                 {
-                                                                    if (iIMAPLoginType == 2)
+                                                                    if (iIMAPLoginType == Constants.IMAPLOGINTYPEMK)
                                                                     {
                                                                         MimeKit.MimeMessage mm = new MimeKit.MimeMessage();
                                                                         msg.Save(emlFilePath, SaveOptions.DefaultEml);
@@ -2455,7 +2455,7 @@ namespace MacMBoxExport
                                                                         DateTimeOffset dto = mm.Date;
                                                                         MailKit.IMailFolderExtensions.Append(folderMK, mm, mf, dto);
                                                                     }                                                           
-                                                                    if (iIMAPLoginType == 1)
+                                                                    if (iIMAPLoginType == Constants.IMAPLOGINTYPE)
                                                                         imapClient.AppendMessages(folderPath, msg);
                                                                 }
 
@@ -2555,7 +2555,7 @@ namespace MacMBoxExport
                                            
                                         }
 
-                                        else if (iSavingType == 10)
+                                        else if (iSavingType == Constants.GMAIL)
                                         {
                                             try
                                             {
@@ -2886,7 +2886,7 @@ namespace MacMBoxExport
                                             }
                                         }
 
-                                        else if (iSavingType == 12)
+                                        else if (iSavingType == Constants.YAHOO)
                                         {
                                             try
                                             {
@@ -3048,7 +3048,7 @@ namespace MacMBoxExport
                                             }
                                         }
 
-                                        else if (iSavingType == 15)
+                                        else if (iSavingType == Constants.OFFICE365)
                                         {
                                             try
                                             {
@@ -3209,7 +3209,7 @@ namespace MacMBoxExport
                                             }
                                         }
 
-                                        else if (iSavingType == 14)
+                                        else if (iSavingType == Constants.MBOX)
                                         {
                                           
                                             try
@@ -3243,7 +3243,7 @@ namespace MacMBoxExport
                                         }
 
                                    
-                                        else if (iSavingType ==19)
+                                        else if (iSavingType == Constants.OLM)
                                         {
                                             if(isICS)
                                             {

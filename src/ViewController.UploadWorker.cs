@@ -80,7 +80,7 @@ namespace MacMBoxExport
 
                     // Only export types 11 and 15 go on. Any other type resets the UI and returns
                     // without converting anything.
-                    if ((iExportType == 15) || (iExportType == 11))
+                    if ((iExportType == Constants.OFFICE365) || (iExportType == 11))
                     {
                         if (inputOSTFilesList.Count > 0)
                         {
@@ -317,7 +317,7 @@ namespace MacMBoxExport
                         // destination subpath. Other types use the file's base name instead.
                         if (iFileType == 1)
                         {
-                            if ((iExportType == 11) || (iExportType == 15))
+                            if ((iExportType == 11) || (iExportType == Constants.OFFICE365))
                             {
                                 string strFolderRoot = inputListFinRoot[iFileIndex];
                                 int index = FileFullPath.IndexOf(strFolderRoot, StringComparison.CurrentCultureIgnoreCase);
@@ -356,7 +356,7 @@ namespace MacMBoxExport
                         }
                         else
                         {
-                            if ((iExportType == 11) || (iExportType == 15))
+                            if ((iExportType == 11) || (iExportType == Constants.OFFICE365))
                             {
                                 strSubFolderName = emlName;
                                 strTargetLocation = strDateFormat[15];// for name + time;
@@ -434,7 +434,7 @@ namespace MacMBoxExport
                                 // Type 9 never reaches this point, because of the early return
                                 // above, so this calendar-closing block does not run in this
                                 // method.
-                                if (iExportType == 9)
+                                if (iExportType == Constants.ICS)
                                 {
                                     if (this.strPrevPath.Length > 0)
                                     {
@@ -517,9 +517,9 @@ namespace MacMBoxExport
 
                         // For online targets the destination is logged as the account address plus
                         // the folder path, not a local path.
-                        if ((iExportType == 10) || (iExportType == 11)
-                            || (iExportType == 12) || (iExportType == 15)
-                            || (iExportType == 16))
+                        if ((iExportType == Constants.GMAIL) || (iExportType == 11)
+                            || (iExportType == Constants.YAHOO) || (iExportType == Constants.OFFICE365)
+                            || (iExportType == Constants.IMAP))
                         {
                             Log.WriteLog("Destination Path :" + IMAPEmail + "/" + strDestFilePathBkp1);
                         }

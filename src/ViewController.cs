@@ -456,7 +456,7 @@ namespace MacMBoxExport
                 // Types 10, 11, 12, 15 and 16 are the online targets (Gmail, Outlook.com, Yahoo,
                 // Office 365, IMAP), which have no local destination. For these the message leaves
                 // the path out, and Finder is not opened at the end.
-                if (iExportType == 10 || iExportType == 11 || iExportType == 12 || iExportType == 15 || iExportType == 16)
+                if (iExportType == Constants.GMAIL || iExportType == 11 || iExportType == Constants.YAHOO || iExportType == Constants.OFFICE365 || iExportType == Constants.IMAP)
                 {
                     strMessageInfo = "PST/OST file conversion aborted. Please check destination folder ";
                     strSucessInfo = "PST/OST file conversion completed successfully. Please check destination folder ";
@@ -524,7 +524,7 @@ namespace MacMBoxExport
                         Log.WriteErrorLog(" " + exString + " in OEC01");
                     }
                 }
-                if (iExportType != 16 && iExportType != 10 && iExportType != 11 && iExportType != 12 && iExportType != 15)
+                if (iExportType != Constants.IMAP && iExportType != Constants.GMAIL && iExportType != 11 && iExportType != Constants.YAHOO && iExportType != Constants.OFFICE365)
                 {
                     System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(strDestFilePathForDisplay) { UseShellExecute = true });
                 }
@@ -551,7 +551,7 @@ namespace MacMBoxExport
                 Tab4ProgressBar.DoubleValue = 100;
                 string strMessageInfo = "";
 
-                if (iExportType == 10 || iExportType == 11 || iExportType == 12 || iExportType == 15 || iExportType == 16)
+                if (iExportType == Constants.GMAIL || iExportType == 11 || iExportType == Constants.YAHOO || iExportType == Constants.OFFICE365 || iExportType == Constants.IMAP)
                 {
                     strMessageInfo = "PST/OST file conversion is not complete due to some error. Please check destination folder ";
                 }
@@ -598,7 +598,7 @@ namespace MacMBoxExport
                         Log.WriteErrorLog(" " + exString + " OECICOE01");
                     }
                 }
-                if (iExportType != 16 && iExportType != 10 && iExportType != 11 && iExportType != 12 && iExportType != 15)
+                if (iExportType != Constants.IMAP && iExportType != Constants.GMAIL && iExportType != 11 && iExportType != Constants.YAHOO && iExportType != Constants.OFFICE365)
                 {
                     System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(strDestFilePathForDisplay) { UseShellExecute = true });
                     System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(strDestFilePathTab3 ?? "") { UseShellExecute = true });
@@ -755,7 +755,7 @@ namespace MacMBoxExport
             {
                 string strMessageInfo = "Email or password is wrong. Please enter valid IMAP Email Address or Password.";
 
-                if (iExportType == 10)
+                if (iExportType == Constants.GMAIL)
                 {
                     strMessageInfo = "Email or password is wrong. Please enter valid Gmail Address or Password.";
                 }
@@ -763,11 +763,11 @@ namespace MacMBoxExport
                 {
                     strMessageInfo = "Email or password is wrong. Please enter valid Outlook.com Address or Password.";
                 }
-                if (iExportType == 12)
+                if (iExportType == Constants.YAHOO)
                 {
                     strMessageInfo = "Email or password is wrong. Please enter valid Yahoo mail Address or Password.";
                 }
-                if (iExportType == 15)
+                if (iExportType == Constants.OFFICE365)
                 {
                     strMessageInfo = "Email or password is wrong. Please enter valid Office 365 Address or Password.";
                 }
@@ -793,7 +793,7 @@ namespace MacMBoxExport
             try
             {
                 string strMessageInfo = "Please enter valid IMAP host address.";
-                if (iExportType == 10)
+                if (iExportType == Constants.GMAIL)
                 {
                     strMessageInfo = "Please enter valid Gmail host address.";
                 }
@@ -801,11 +801,11 @@ namespace MacMBoxExport
                 {
                     strMessageInfo = "Please enter valid Outlook.com host address.";
                 }
-                if (iExportType == 12)
+                if (iExportType == Constants.YAHOO)
                 {
                     strMessageInfo = "Please enter valid Yahoo mail host address.";
                 }
-                if (iExportType == 15)
+                if (iExportType == Constants.OFFICE365)
                 {
                     strMessageInfo = "Please enter valid Office 365 address.";
                 }
@@ -831,7 +831,7 @@ namespace MacMBoxExport
             try
             {
                 string strMessageInfo = "Please check your internet connection or IMAP host address.";
-                if (iExportType == 10)
+                if (iExportType == Constants.GMAIL)
                 {
                     strMessageInfo = "Please check your internet connection or Gmail host address.";
                 }
@@ -839,11 +839,11 @@ namespace MacMBoxExport
                 {
                     strMessageInfo = "Please check your internet connection or outlook.com host address.";
                 }
-                if (iExportType == 12)
+                if (iExportType == Constants.YAHOO)
                 {
                     strMessageInfo = "Please check your internet connection or Yahoo mail host address.";
                 }
-                if (iExportType == 15)
+                if (iExportType == Constants.OFFICE365)
                 {
                     strMessageInfo = "Please check your internet connection or Office 365 host address.";
                 }
