@@ -392,10 +392,10 @@ namespace MacMBoxExport
                                 TBProfilePath = strMboxTBPath;
                                 if (TBProfilePath.Length <= 0)
                                 {
-                                    // flag12 = 1 records that no base folder was available. The
+                                    // NoTBBaseFolderFlag = 1 records that no base folder was available. The
                                     // per-file code then writes relative to strDestFilePath
                                     // instead of TBProfilePath.
-                                    flag12 = 1;
+                                    NoTBBaseFolderFlag = 1;
                                 }
                                 else
                                 {
@@ -453,7 +453,7 @@ namespace MacMBoxExport
                             }
                             else
                             {
-                                flag12 = 1;
+                                NoTBBaseFolderFlag = 1;
                             }
                         }
                         catch (Exception ex)
@@ -543,7 +543,7 @@ namespace MacMBoxExport
                                 string destFilePath = "";
                                 try
                                 {
-                                    if (flag12 == 1)
+                                    if (NoTBBaseFolderFlag == 1)
                                     {
                                         sourcefilePath = strDestFilePath;
                                     }
@@ -938,7 +938,7 @@ namespace MacMBoxExport
                         {
                             string strFolderPath1temp = "";
                             string fileInfo1Name = fileInfo.Name;
-                            if (flag12 == 1)
+                            if (NoTBBaseFolderFlag == 1)
                             {
                                 strFolderPath1temp = strDestFilePath;
                             }

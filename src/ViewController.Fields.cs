@@ -37,7 +37,7 @@ namespace MacMBoxExport
 		string CONFIGFILENAMEWITHPATH;
 
 		// Filters, set by GetTab3Filters.
-		bool T31C, T31C5, T31C7, T31C8;
+		bool bMessageFilter, bExFolFilter, bExAttFilter, bInAttFilter;
 
 		// Export options and state.
 		int iExportType, SelectedNamingCon, splitIcsValue;
@@ -46,7 +46,7 @@ namespace MacMBoxExport
 		string strICSFileName, strPrevPath = "";
 		string emlFilePath = Path.GetTempPath () + "TalsaTix/eml/upload.eml";
 		string TBProfilePath;
-		int flag12, TBInstallFlag, Tab2StopFlag;
+		int NoTBBaseFolderFlag, TBInstallFlag, Tab2StopFlag;
 		string Tab2StatusUpdateStr = "";
 		string strExpString = "";
 

@@ -18,7 +18,7 @@ namespace MacMBoxExport
 		/// </summary>
 		public bool GetTab3Filters ()
 		{
-			T31C = T31C5 = T31C7 = T31C8 = false;
+			bMessageFilter = bExFolFilter = bExAttFilter = bInAttFilter = false;
 			bDateFilter = bFromFilter = bToFilter = bSubjectFilter = false;
 			ExcludeFolderList.Clear ();
 			if (Tab31Check1.State != NSCellStateValue.On)
@@ -51,14 +51,14 @@ namespace MacMBoxExport
 					missing = "Please enter the Subject text.";
 			}
 			if (Tab31Check1ExFolCheck.State == NSCellStateValue.On) {
-				T31C5 = true;
+				bExFolFilter = true;
 				ExcludeFolderList.AddRange (Tab31Check1ExFolText.StringValue.Split (',').Select (f => f.Trim ()).Where (f => f.Length > 0));
 				if (ExcludeFolderList.Count == 0)
 					missing = "Please enter the folders to exclude, separated by commas.";
 			}
-			T31C7 = Tab31Check1ExAttCheck.State == NSCellStateValue.On;
-			T31C8 = Tab31Check1InAttCheck.State == NSCellStateValue.On;
-			T31C = bDateFilter || bFromFilter || bToFilter || bSubjectFilter;
+			bExAttFilter = Tab31Check1ExAttCheck.State == NSCellStateValue.On;
+			bInAttFilter = Tab31Check1InAttCheck.State == NSCellStateValue.On;
+			bMessageFilter = bDateFilter || bFromFilter || bToFilter || bSubjectFilter;
 
 			if (missing != null) {
 				NSAlert alert = new NSAlert () {

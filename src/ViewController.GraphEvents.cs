@@ -15,11 +15,11 @@ namespace MacMBoxExport {
 
 		public async Task<Microsoft.Graph.Models.Event> CreateEventInTarget(Microsoft.Graph.Models.Event @event, String folderID) {
 
-			Microsoft.Graph.Models.Event IEP1 = null;
+			Microsoft.Graph.Models.Event createdEvent = null;
 
 			try {
 
-				IEP1 = await Constants.graphClientTar.Me.Calendars[folderID].Events.PostAsync(@event);
+				createdEvent = await Constants.graphClientTar.Me.Calendars[folderID].Events.PostAsync(@event);
 
             } catch (Exception e1) {
 				
@@ -43,8 +43,8 @@ namespace MacMBoxExport {
 					}else{
 						try
 						{
-							IEP1 = await Constants.graphClientTar.Me.Calendars[folderID].Events.PostAsync(@event);
-							return IEP1;
+							createdEvent = await Constants.graphClientTar.Me.Calendars[folderID].Events.PostAsync(@event);
+							return createdEvent;
 						}
 						catch (Exception e2)
 						{
@@ -70,7 +70,7 @@ namespace MacMBoxExport {
 			try {
 
 
-				if (IEP1 != null) {
+				if (createdEvent != null) {
 					//SingleValueLegacyExtendedProperty(0x0042, PR_SENT_REPRESENTING_NAME, String, Organizer Name)
 					//SingleValueLegacyExtendedProperty(0x0064, PR_SENT_REPRESENTING_ADDRTYPE, String, "SMTP")
 					//SingleValueLegacyExtendedProperty(0x0065, PR_SENT_REPRESENTING_EMAIL_ADDRESS, String, Organizer address)
@@ -100,7 +100,7 @@ namespace MacMBoxExport {
 					}
 					};
 
-					return await Constants.graphClientTar.Me.Calendars[folderID].Events[IEP1.Id]
+					return await Constants.graphClientTar.Me.Calendars[folderID].Events[createdEvent.Id]
 					.PatchAsync(eventprops);
 
 				}
@@ -124,7 +124,7 @@ namespace MacMBoxExport {
 						Log.WriteErrorLog("Token Refresh failed 0025");
 					}else{
 						try {
-	                        return await Constants.graphClientTar.Me.Calendars[folderID].Events[IEP1.Id]
+	                        return await Constants.graphClientTar.Me.Calendars[folderID].Events[createdEvent.Id]
 	                        .PatchAsync(eventprops);
 						} catch (Exception e3) {
 							String sError3 = String.Format("{0} exception caught", e3);
@@ -138,7 +138,7 @@ namespace MacMBoxExport {
 			}
 
 			// The event was created even when its organizer could not be patched.
-			return IEP1;
+			return createdEvent;
 
 		}
 

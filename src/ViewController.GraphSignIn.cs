@@ -388,7 +388,7 @@ namespace MacMBoxExport
 				ap.ClientSecret = Constants.TC;
 				ap.UserId = "";
 
-				Constants.tokenProviderTar.GetRefreshAccessTokenAsync();
+				Constants.tokenProviderTar.GetRefreshAccessToken();
 			}
 			catch (Exception e)
 			{

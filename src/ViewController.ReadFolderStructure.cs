@@ -602,11 +602,11 @@ namespace MacMBoxExport
                                         options.PreserveEmbeddedMessageFormat = true;
                                         msg = message.ToMailMessage(options);
                                       
-                                        if(T31C7 && message.Attachments.Count>0)
+                                        if(bExAttFilter && message.Attachments.Count>0)
                                         {
                                             continue;
                                         }
-                                        else if (T31C8 && message.Attachments.Count <= 0)
+                                        else if (bInAttFilter && message.Attachments.Count <= 0)
                                         {
                                             continue;
                                         }
@@ -704,7 +704,7 @@ namespace MacMBoxExport
                                     }
 
                                     bool flag = true;
-                                    if(T31C)
+                                    if(bMessageFilter)
                                         flag = CheckMessageSave(msg.From.ToString(), msg.To.ToString(), msg.Subject.ToString(), msg.Date);
 
                                     if (flag)
@@ -4260,7 +4260,7 @@ namespace MacMBoxExport
                             FolderInfo subInfo1 = folderInfo.GetSubFolder(subInfo.DisplayName);
                             string strTreePathTemp = strTreePath + "/" + subInfo1.DisplayName;
 
-                            if (T31C5)
+                            if (bExFolFilter)
                             {
                                 bool left = false;
                                 foreach (string t1 in ExcludeFolderList)

@@ -513,15 +513,15 @@ namespace MacMBoxExport
                                         msgTempBytes.Position = 0;
                                         msgImap = MailMessage.Load(msgTempBytes);
 
-                                        // Attachment filters: T31C7 skips items that have
-                                        // attachments, and T31C8 skips items that have none.
+                                        // Attachment filters: bExAttFilter skips items that have
+                                        // attachments, and bInAttFilter skips items that have none.
                                         // Setting both skips everything.
-                                        if ((T31C7 == true) && (msgPST.Attachments.Count > 0))
+                                        if ((bExAttFilter == true) && (msgPST.Attachments.Count > 0))
                                         {
                                             continue;
                                         }
 
-                                        if ((T31C8 == true) && (msgPST.Attachments.Count <= 0))
+                                        if ((bInAttFilter == true) && (msgPST.Attachments.Count <= 0))
                                         {
                                             continue;
                                         }
@@ -645,10 +645,10 @@ namespace MacMBoxExport
 
                                     Boolean blCheckMessage = true;
 
-                                    // When the T31C filter is on, the item's sender, recipients,
+                                    // When bMessageFilter is on, the item's sender, recipients,
                                     // subject and date are checked, and only matching items are
                                     // uploaded.
-                                    if (T31C == true)
+                                    if (bMessageFilter == true)
                                     {
                                         blCheckMessage = CheckMessageSave(msgImap.From.ToString(), msgImap.To.ToString(),
                                             msgImap.Subject.ToString(), msgImap.Date);
@@ -963,7 +963,7 @@ namespace MacMBoxExport
                             // When folder exclusion is on, a subfolder whose tree path contains
                             // any excluded entry as a case-sensitive substring is skipped along
                             // with all its descendants.
-                            if (T31C5 == true)
+                            if (bExFolFilter == true)
                             {
                                 Boolean bFound = false;
 

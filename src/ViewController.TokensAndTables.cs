@@ -110,7 +110,7 @@ namespace MacMBoxExport
             return Constants.resultTar.AccessToken;
         }
 
-        public string GetRefreshAccessTokenAsync()
+        public string GetRefreshAccessToken()
         {
             try
             {

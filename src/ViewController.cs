@@ -878,21 +878,21 @@ namespace MacMBoxExport
         /// </summary>
         public int CreateIMAPFolder(ref string dir, Aspose.Email.Clients.Imap.ImapClient imapClient)
         {
-            int p1 = 0;
-            string STR_UID_ASP1 = dir;
+            int slashIndex = 0;
+            string remainingPath = dir;
             string newSubFolder = "";
             try
             {
-                while (p1 != -1)
+                while (slashIndex != -1)
                 {
-                    p1 = STR_UID_ASP1.IndexOf('/');
-                    if (p1 != -1)
+                    slashIndex = remainingPath.IndexOf('/');
+                    if (slashIndex != -1)
                     {
-                        string str2 = STR_UID_ASP1.Substring(0, p1);
+                        string segment = remainingPath.Substring(0, slashIndex);
                         if (newSubFolder.Length <= 0)
-                            newSubFolder = str2;
+                            newSubFolder = segment;
                         else
-                            newSubFolder = newSubFolder + imapClient.Delimiter + str2;
+                            newSubFolder = newSubFolder + imapClient.Delimiter + segment;
 
                         string strCurPath = imapClient.CurrentFolder;
                         if (!imapClient.ExistFolder(newSubFolder))
@@ -930,14 +930,14 @@ namespace MacMBoxExport
                         }
                         // Consumes the segment and its "/" so the next IndexOf finds the following
                         // level.
-                        STR_UID_ASP1 = STR_UID_ASP1.Remove(0, p1 + 1);
+                        remainingPath = remainingPath.Remove(0, slashIndex + 1);
                     }
                     else
                     {
                         if (newSubFolder.Length <= 0)
-                            newSubFolder = STR_UID_ASP1;
+                            newSubFolder = remainingPath;
                         else
-                            newSubFolder = newSubFolder + imapClient.Delimiter + STR_UID_ASP1;
+                            newSubFolder = newSubFolder + imapClient.Delimiter + remainingPath;
 
                         if (!imapClient.ExistFolder(newSubFolder))
                         {
@@ -996,8 +996,8 @@ namespace MacMBoxExport
         /// </summary>
         public int CreateMKIMAPFolder(ref string dir, MailKit.Net.Imap.ImapClient imapClient)
         {
-            int p1 = 0;
-            string STR_UID_ASP1 = dir;
+            int slashIndex = 0;
+            string remainingPath = dir;
             string newSubFolder = "";
 
             // This call sits outside the try block, so an empty namespace list or a client that is
@@ -1006,18 +1006,18 @@ namespace MacMBoxExport
             try
             {
 
-                while (p1 != -1)
+                while (slashIndex != -1)
                 {
-                    p1 = STR_UID_ASP1.IndexOf('/');
-                    if (p1 != -1)
+                    slashIndex = remainingPath.IndexOf('/');
+                    if (slashIndex != -1)
                     {
                         // Only the current segment is kept, because GetSubfolder and Create both
                         // work relative to folderMK, which already holds the parent.
-                        string str2 = STR_UID_ASP1.Substring(0, p1);
+                        string segment = remainingPath.Substring(0, slashIndex);
                         if (newSubFolder.Length <= 0)
-                            newSubFolder = str2;
+                            newSubFolder = segment;
                         else
-                            newSubFolder = str2;
+                            newSubFolder = segment;
 
                         IMailFolder Folder1 = null;
                         try
@@ -1052,14 +1052,14 @@ namespace MacMBoxExport
                         {
                             folderMK = Folder1;
                         }
-                        STR_UID_ASP1 = STR_UID_ASP1.Remove(0, p1 + 1);
+                        remainingPath = remainingPath.Remove(0, slashIndex + 1);
                     }
                     else
                     {
                         if (newSubFolder.Length <= 0)
-                            newSubFolder = STR_UID_ASP1;
+                            newSubFolder = remainingPath;
                         else
-                            newSubFolder = STR_UID_ASP1;
+                            newSubFolder = remainingPath;
 
                         IMailFolder Folder2 = null;
                         try
