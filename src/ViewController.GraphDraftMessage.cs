@@ -326,7 +326,6 @@ namespace MacMBoxExport
                             }
                         }
 
-                        String odateT = "#microsoft.graph.fileAttachment";
 
                             using (var memoryStream = new MemoryStream())
                             {
@@ -336,7 +335,7 @@ namespace MacMBoxExport
 
                             Microsoft.Graph.Models.Attachment microsoftGraphAttachment = new Microsoft.Graph.Models.FileAttachment
                             {
-                                OdataType = odateT,
+                                OdataType = "#microsoft.graph.fileAttachment",
                                 Name = name,
                                 ContentId = attachment.ContentId,
                                 ContentBytes = (byte[]) bytes.Clone(),

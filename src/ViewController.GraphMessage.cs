@@ -273,11 +273,10 @@ namespace MacMBoxExport
 							{
 								attName = attName + ".eml";
 							}
-							string sODT = "#microsoft.graph.fileAttachment";
 
 							using (MemoryStream ms = new MemoryStream())
 							{
-								streamAtt.CopyTo((Stream)ms);
+								streamAtt.CopyTo(ms);
 								fileContent = ms.ToArray();
 							}
 
@@ -288,7 +287,7 @@ namespace MacMBoxExport
 								ContentId = att.ContentId,
 								ContentBytes = fileContent,
 								ContentType = attType.MediaType,
-								OdataType = sODT,
+								OdataType = "#microsoft.graph.fileAttachment",
 								IsInline = att.ContentDisposition.Inline,
 								Size = (int)att.ContentStream.Length,
 								LastModifiedDateTime = DateTime.SpecifyKind(att.ContentDisposition.ModificationDate, DateTimeKind.Utc)
@@ -498,7 +497,7 @@ namespace MacMBoxExport
 										using (MemoryStream ms = new MemoryStream())
 										{
 
-											streamAtt.CopyTo((Stream)ms);
+											streamAtt.CopyTo(ms);
 											fileContent = ms.ToArray();
 										}
 
@@ -598,7 +597,7 @@ namespace MacMBoxExport
 											using (MemoryStream ms = new MemoryStream())
 											{
 
-												streamAtt.CopyTo((Stream)ms);
+												streamAtt.CopyTo(ms);
 												fileContent = ms.ToArray();
 											}
 											string attName = linkedResource.ContentDisposition.FileName;

@@ -470,7 +470,7 @@ namespace MacMBoxExport
 							{
                                 MailFolder newfl = null;
                                 try {
-									newfl = (MailFolder)Constants.graphClientTar.Me.MailFolders.PostAsync(folder).GetAwaiter().GetResult();
+									newfl = Constants.graphClientTar.Me.MailFolders.PostAsync(folder).GetAwaiter().GetResult();
 									}
 								catch (Exception e)
 									{
@@ -512,7 +512,7 @@ namespace MacMBoxExport
 											else
 											{
                                                 try {
-                                                        newfl = (MailFolder)Constants.graphClientTar.Me.MailFolders.PostAsync(folder).GetAwaiter().GetResult();
+                                                        newfl = Constants.graphClientTar.Me.MailFolders.PostAsync(folder).GetAwaiter().GetResult();
                                                     }
                                                 catch(Exception eq)
                                                     {

@@ -182,7 +182,7 @@ namespace MacMBoxExport
                                 int p = 1;
                                 while (p != -1)
                                 {
-                                    p = (int)path.IndexOf('/');
+                                    p = path.IndexOf('/');
                                     if (p != -1)
                                     {
                                         string partialPath = path.Substring(0, p);
@@ -506,7 +506,7 @@ namespace MacMBoxExport
                         return;
                     }
 
-                    int numberOfMessages = (int)folderInfo.ContentCount;
+                    int numberOfMessages = folderInfo.ContentCount;
                     
                     if (folderInfo.ContainerClass == "IPF.Contact")
                         iTotContactInSourceFile += numberOfMessages;
@@ -1108,8 +1108,8 @@ namespace MacMBoxExport
 
                                                                 if (t.Length > 0)
                                                                 {
-                                                                    attachment += (String)t;
-                                                                    attachment += (String)";";
+                                                                    attachment += t;
+                                                                    attachment += ";";
                                                                 }
 
                                                                 t.Trim();
@@ -1697,8 +1697,8 @@ namespace MacMBoxExport
 
                                                             if (t.Length > 0)
                                                             {
-                                                                attachment += (String)t;
-                                                                attachment += (String)";";
+                                                                attachment += t;
+                                                                attachment += ";";
                                                             }
 
                                                             t.Trim();
@@ -3500,8 +3500,8 @@ namespace MacMBoxExport
 
                                                             if (t.Length > 0)
                                                             {
-                                                                attachment += (String)t;
-                                                                attachment += (String)";";
+                                                                attachment += t;
+                                                                attachment += ";";
                                                             }
 
                                                             t.Trim();
@@ -3921,8 +3921,8 @@ namespace MacMBoxExport
 
                                                             if (t.Length > 0)
                                                             {
-                                                                attachment += (String)t;
-                                                                attachment += (String)";";
+                                                                attachment += t;
+                                                                attachment += ";";
                                                             }
 
                                                             t.Trim();

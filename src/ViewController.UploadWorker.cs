@@ -924,9 +924,9 @@ namespace MacMBoxExport
             {
                 // A null Subject or From throws here. The exception is logged and that part of the
                 // name stays empty.
-                if (((Object)mailMessages.Subject).ToString().Length > 0)
+                if (mailMessages.Subject.ToString().Length > 0)
                 {
-                    strSubject = ((Object)mailMessages.Subject).ToString();
+                    strSubject = mailMessages.Subject.ToString();
                     strSubject = strSubject.Replace(':', '_');
                     strSubject = strSubject.Replace('*', '_');
                     strSubject = strSubject.Replace('?', '_');
@@ -948,9 +948,9 @@ namespace MacMBoxExport
             }
             try
             {
-                if (((Object)mailMessages.From).ToString().Length > 0)
+                if (mailMessages.From.ToString().Length > 0)
                 {
-                    strEmailFrom = ((Object)mailMessages.From).ToString();
+                    strEmailFrom = mailMessages.From.ToString();
                     strEmailFrom = strEmailFrom.Replace(':', '_');
                     strEmailFrom = strEmailFrom.Replace('*', '_');
                     strEmailFrom = strEmailFrom.Replace('?', '_');
